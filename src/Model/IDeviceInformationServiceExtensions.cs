@@ -1,0 +1,13 @@
+namespace NationalInstruments.WebConfiguration.Model
+{
+    public static class IDeviceInformationServiceExtensions
+    {
+        public static bool ShowIncompleteFeatures(this IDeviceInformationService deviceInformationService)
+        {
+            if (deviceInformationService == null)
+                return false;
+
+            return deviceInformationService.ShowIncompleteFeatures;
+        }
+    }
+}
