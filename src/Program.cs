@@ -7,7 +7,7 @@ using NationalInstruments.WebConfiguration.View.CompileFarm;
 using NationalInstruments.WebConfiguration.View;
 using NationalInstruments.WebConfiguration.View.SecurityConfiguration;
 using NationalInstruments.WebConfiguration.View.WebServerConfiguration;
-using NationalInstruments.WebConfiguration.View.WebServicesManagement;
+using NationalInstruments.WebConfiguration.View.WebServiceManagement;
 using NationalInstruments.WebConfiguration.ViewModel;
 using Microsoft.AspNetCore.Components.WebAssembly.Hosting;
 using Smart.Blazor;
@@ -33,59 +33,66 @@ namespace NationalInstruments.WebConfiguration
         {
             var builder = WebAssemblyHostBuilder.CreateDefault(args);
             builder.RootComponents.Add<App>("app");
+            builder.Services.AddServices(new Uri(builder.HostEnvironment.BaseAddress));
             
+            // Every registration must come before Build, since the container is fixed once built.
+            var host = builder.Build();
+            // Initialize services which implement the InitializeAsync pattern (awaits expected from local service providers)
+            await InitializeServicesAsync(host.Services);
+            await host.RunAsync();
+        }
+
+        /// <summary>
+        /// Registers the app's services; the clients talk to the web server at the base address.
+        /// </summary>
+        internal static void AddServices(this IServiceCollection services, Uri baseAddress)
+        {
             // The default client and the cross origin client below get the same header changes, so
             // both send no-cache requests without inherited cookies.
-            builder.Services.AddSingleton(sp =>
+            services.AddSingleton(sp =>
             {
-                var httpClient = new System.Net.Http.HttpClient { BaseAddress = new Uri(builder.HostEnvironment.BaseAddress) };
+                var httpClient = new System.Net.Http.HttpClient { BaseAddress = baseAddress };
                 ModifyDefaultHeadersForNIAuthenticator(httpClient);
                 return httpClient;
             });
             // Do the same for the cross origin client used in requests to establish login sessions
-            builder.Services.AddSingleton(sp =>
+            services.AddSingleton(sp =>
             {
-                var httpClient = new Model.Core.CrossOriginHttpClient { BaseAddress = new Uri(builder.HostEnvironment.BaseAddress) };
+                var httpClient = new Model.Core.CrossOriginHttpClient { BaseAddress = baseAddress };
                 // Cross origin httpClient needs CacheControl correct for NIAuth services to work.
                 ModifyDefaultHeadersForNIAuthenticator(httpClient);
                 return httpClient;
             });
 
-            builder.Services.AddSingleton<ILoginService, LoginService>();
+            services.AddSingleton<ILoginService, LoginService>();
             // Add an interface for NIAuthservice to be mocked in tests
-            builder.Services.AddSingleton<IAuthenticatorWrapper, NIAuthenticatorService>();
-            builder.Services.AddSingleton<ISystemApiService, SystemApiService>();
-            builder.Services.AddSingleton<IDeviceInformationService, DeviceInformationService>();
-            builder.Services.AddSingleton<IAuthenticatorServiceClient, NIAuthenticatorServiceClient>();
-            builder.Services.AddSingleton<IAuthenticatorDatabaseService, NIAuthenticatorDatabaseService>();
-            builder.Services.AddSingleton<IWebServerConfiguration, NIWebServerConfiguration>();
-            builder.Services.AddSingleton<IWebServiceManager, WebServiceManager>();
-            builder.Services.AddSingleton<IApiKeyConfiguration, NIApiKeyConfiguration>();
-            builder.Services.AddSingleton<IFileInputService, FileInputService>();
+            services.AddSingleton<IAuthenticatorWrapper, NIAuthenticatorService>();
+            services.AddSingleton<ISystemApiService, SystemApiService>();
+            services.AddSingleton<IDeviceInformationService, DeviceInformationService>();
+            services.AddSingleton<IAuthenticatorServiceClient, NIAuthenticatorServiceClient>();
+            services.AddSingleton<IAuthenticatorDatabaseService, NIAuthenticatorDatabaseService>();
+            services.AddSingleton<IWebServerConfiguration, NIWebServerConfiguration>();
+            services.AddSingleton<IWebServiceManager, WebServiceManager>();
+            services.AddSingleton<IApiKeyConfiguration, NIApiKeyConfiguration>();
+            services.AddSingleton<IFileInputService, FileInputService>();
             
-            builder.Services.AddCompileFarm();
+            services.AddCompileFarm();
             
-            builder.Services.AddSmart();
-            builder.Services.AddLocalization();
-            builder.Services.AddSingleton<NavigationMenuViewModel>();
-            builder.Services.AddSingleton<TopBarViewModel>();
-            builder.Services.AddDialogViewModels();
-            builder.Services.AddSecurityPages();
-            builder.Services.AddWebServerPages();
-            builder.Services.AddWebServicePages();
-            builder.Services.AddSingleton<ApplicationReload>();
-            builder.Services.AddSingleton<CoreServiceProvider>();
-            builder.Services.AddSingleton<SecurityConfigurationServiceProvider>();
-            builder.Services.AddSingleton<WebServerConfigurationServiceProvider>();
-            builder.Services.AddSingleton<CookieAccess, JavaScriptDocumentCookieAccess>();
-            builder.Services.AddFileReaderService(options => options.UseWasmSharedBuffer = true);
+            services.AddSmart();
+            services.AddLocalization();
+            services.AddSingleton<NavigationMenuViewModel>();
+            services.AddSingleton<TopBarViewModel>();
+            services.AddDialogViewModels();
+            services.AddSecurityPages();
+            services.AddWebServerPages();
+            services.AddWebServicePages();
+            services.AddSingleton<ApplicationReload>();
+            services.AddSingleton<CoreServiceProvider>();
+            services.AddSingleton<SecurityConfigurationServiceProvider>();
+            services.AddSingleton<WebServerConfigurationServiceProvider>();
+            services.AddSingleton<CookieAccess, JavaScriptDocumentCookieAccess>();
+            services.AddFileReaderService(options => options.UseWasmSharedBuffer = true);
             License.Key = "YOUR-SMART-BLAZOR-LICENSE-KEY";
-            
-            // Every registration must come before Build, since the container is fixed once built.
-            var host = builder.Build();
-            // Initialize services which implement the InitializeAsync pattern (awaits expected from local service providers)
-            await InitializeServicesAsync(host);
-            await host.RunAsync();
         }
 
         /// <summary>
@@ -138,17 +145,17 @@ namespace NationalInstruments.WebConfiguration
             services.AddSingleton<WebServiceManagementNavigationGroupViewModel>();
         }
 
-        private static async Task InitializeServicesAsync(WebAssemblyHost host)
+        internal static async Task InitializeServicesAsync(IServiceProvider services)
         {
             // The authenticator is initialized first and permissions are updated last, after the
             // other services are ready; keep this order when adding services.
-            var authenticatorControl = host.Services.GetService<IAuthenticatorWrapper>();
+            var authenticatorControl = services.GetService<IAuthenticatorWrapper>();
             await authenticatorControl.InitializeAsync();
-            var deviceInformationService = host.Services.GetService<IDeviceInformationService>();
+            var deviceInformationService = services.GetService<IDeviceInformationService>();
             await deviceInformationService.InitializeAsync();
-            var compileFarmClientService = host.Services.GetService<ICompileFarmClientService>();
+            var compileFarmClientService = services.GetService<ICompileFarmClientService>();
             await compileFarmClientService.InitializeAsync();
-            var loginService = host.Services.GetService<ILoginService>();
+            var loginService = services.GetService<ILoginService>();
             await loginService.UpdatePermissionsAsync();
         }
 

@@ -3,7 +3,7 @@ using System.Net.Http;
 using System.Threading;
 using System.Threading.Tasks;
 
-namespace NationalInstruments.WebConfiguration.Model
+namespace NationalInstruments.WebConfiguration.Model.Core
 {
     /// <summary>
     /// <see cref="HttpClient"/> used for cross-origin access. Instances of this class send all requests with

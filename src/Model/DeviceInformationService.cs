@@ -6,7 +6,7 @@ using System.Threading.Tasks;
 using NationalInstruments.Internal.SystemApi;
 using NationalInstruments.WebConfiguration.Model.CompileFarm;
 
-namespace NationalInstruments.WebConfiguration.Model
+namespace NationalInstruments.WebConfiguration.Model.Core
 {
     public class DeviceInformationService : IDeviceInformationService
     {

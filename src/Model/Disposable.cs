@@ -1,7 +1,7 @@
 using System;
 using System.Threading;
 
-namespace NationalInstruments.WebConfiguration.Model
+namespace NationalInstruments.WebConfiguration.Model.Core
 {
     [Serializable]
     public class Disposable : IDisposable

@@ -5,7 +5,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Tewr.Blazor.FileReader;
 
-namespace NationalInstruments.WebConfiguration.Model
+namespace NationalInstruments.WebConfiguration.Model.Core
 {
     public class FileInputService : IFileInputService
     {

@@ -1,4 +1,4 @@
-namespace NationalInstruments.WebConfiguration.Model
+namespace NationalInstruments.WebConfiguration.Model.Core
 {
     public static class IDeviceInformationServiceExtensions
     {

@@ -46,7 +46,7 @@ namespace NationalInstruments.WebConfiguration.View
         /// Reverses the path format above: "1" gives group 1, "1.2" gives item 2 of group 1, empty
         /// or null gives null.
         /// </summary>
-        public static NavigationItemViewModel GetItemViewModelFromPathString(NavigationMenuViewModel menu, string pathString)
+        public static NavigationItemViewModel GetItemViewModelFromPathString(this NavigationMenuViewModel menu, string pathString)
         {
             if (string.IsNullOrEmpty(pathString))
             {

@@ -79,7 +79,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel
 
         /// <summary>Set the dirty state to the given value. Does nothing if the current state is that given.</summary>
         /// <param name="isDirty">the new state.</param>
-        public async Task SetIsDirtyAsync(bool isDirty)
+        public async Task SetIsDirtyAsync(bool isDirty = true)
         {
             // Skips the JavaScript round trip and the property-changed notification when nothing
             // changes.

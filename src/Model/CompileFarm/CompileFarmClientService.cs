@@ -169,7 +169,7 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
             var response = await PostAndParseResponseAsync(url, parameters);
             // A reply without a session ID or with a result other than ok leaves the session
             // unset, and the refresh that follows then returns at once.
-            if (!string.IsNullOrEmpty(response?.SessionId) && response.Result == FarmResult.ok)
+            if (!string.IsNullOrEmpty(response?.SessionId) && response.Result == FarmResult.Success)
             {
                 SessionId = response.SessionId;
             }

@@ -120,7 +120,7 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
         {
             // Accepted results are ok, InvalidJobId, and InvalidSessionId when no session is open;
             // every other result throws.
-            if (Result == FarmResult.ok
+            if (Result == FarmResult.Success
                 || Result == FarmResult.InvalidJobId
                 || (Result == FarmResult.InvalidSessionId && !isConnected))
             {

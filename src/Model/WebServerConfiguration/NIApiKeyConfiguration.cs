@@ -79,9 +79,7 @@ namespace NationalInstruments.WebConfiguration.Model.WebServerConfiguration
             // size*4 KiB of random bytes is hashed down to 32 bytes, so every generated ID is a
             // 44-character Base64 string, the length GetKeyAsync accepts.
             var bytes = new byte[1024 * size * 4];
-#pragma warning disable CA1416 // WSAPIKey is only supported in .NET Core builds, not in the WASM build
             new RNGCryptoServiceProvider().GetBytes(bytes);
-#pragma warning restore CA1416
             return Convert.ToBase64String(new SHA256Managed().ComputeHash(bytes));
         }
     }

@@ -156,7 +156,7 @@ namespace NationalInstruments.WebConfiguration.Model.WebServerConfiguration
         /// </summary>
         public Task CreateCertificateAsync(INewCertificateData newCertificateData)
         {
-            if (newCertificateData.CertificateType == CertificateType.SelfSignedCertificate)
+            if (newCertificateData.CertificateType == CertificateType.SelfSigned)
             {
                 var newCert = new Certificate
                 {

@@ -1,4 +1,7 @@
 using NationalInstruments.Security.Authentication.Client;
+using Org.BouncyCastle.Crypto.IO;
+using Org.BouncyCastle.Crypto.Parameters;
+using Org.BouncyCastle.Security;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -228,28 +231,24 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
         /// URL-safe Base64.
         /// </summary>
         private string BuildApiKeyParameterString(byte[] encryptionKey) {
-            var aes = new AesManaged();
+            var aes = CipherUtilities.GetCipher("AES/CBC/PKCS7PADDING");
 
             // Generate the initialization vector that will be XOR'd with the first chunk of encrypted data.
             // https://crypto.stackexchange.com/a/3966
-            var bytes = new byte[aes.BlockSize / 8];
-#pragma warning disable CA1416 // WSAPIKey is only supported in .NET Core builds, not in the WASM build
+            var bytes = new byte[aes.GetBlockSize()];
             // A fresh random IV each call makes two encryptions of the same key text differ.
             new RNGCryptoServiceProvider().GetBytes(bytes);
-#pragma warning restore CA1416
-            aes.IV = bytes;
             // Hashing the shared key yields exactly 32 bytes, which selects AES-256 whatever the
             // key's length.
-            aes.Key = new SHA256Managed().ComputeHash(encryptionKey);
+            aes.Init(true, new ParametersWithIV(new KeyParameter(new SHA256Managed().ComputeHash(encryptionKey)), bytes));
 
             using (var ms = new MemoryStream()) {
                 // Write the IV to the buff stream for the other end to extract for decryption.
-                ms.Write(aes.IV, 0, aes.IV.Length);
+                ms.Write(bytes, 0, bytes.Length);
 
                 // The writer must be disposed before ms.ToArray() so the final padded block is
                 // flushed into the stream.
-                using (var stream = new CryptoStream(ms, aes.CreateEncryptor(), CryptoStreamMode.Write)) // NOLINT
-                using (var writer = new StreamWriter(stream)) {
+                using (var writer = new StreamWriter(new CipherStream(ms, null, aes))) {
                     // TotalSeconds can have a fraction, but GetKeyAsync parses this field with
                     // int.Parse.
                     writer.Write($"{SerializedAccessId}:{SerializedSecretId}:{ValidTimestampWindow.TotalSeconds.ToString(CultureInfo.InvariantCulture)}"); // NOLINT
@@ -275,19 +274,17 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
                 using (var stream = await response.Content.ReadAsStreamAsync()) {
                     var key = new SHA256Managed().ComputeHash(encryptionKey);
 
-                    var aes = new AesManaged {
-                        Key = key
-                    };
+                    var aes = CipherUtilities.GetCipher("AES/CBC/PKCS7PADDING");
 
                     // Read initialization vector into byte array.
-                    var blockSizeInBytes = aes.BlockSize / 8;
+                    var blockSizeInBytes = aes.GetBlockSize();
                     var readableIv = new byte[blockSizeInBytes];
                     // The IV must be read before the decrypting stream wraps the response stream,
                     // so the cipher starts at the first ciphertext byte.
                     stream.Read(readableIv, 0, blockSizeInBytes);
-                    aes.IV = readableIv;
+                    aes.Init(false, new ParametersWithIV(new KeyParameter(key), readableIv));
 
-                    using (var encStream = new CryptoStream(stream, aes.CreateDecryptor(), CryptoStreamMode.Read)) { // NOLINT
+                    using (var encStream = new CipherStream(stream, aes, null)) { // NOLINT
                         var reader = new StreamReader(encStream);
                         var responseStr = reader.ReadToEnd();
                         // ':' never occurs in standard Base64, so a valid reply splits into

@@ -16,7 +16,6 @@ using NationalInstruments.SoftwareFramework.Web.SystemApi;
 using NationalInstruments.SoftwareFramework.Web.SystemApiClient;
 using NationalInstruments.WebConfiguration.Model.Core;
 using NationalInstruments.WebServerConfiguration;
-using Error = NationalInstruments.WebConfiguration.Model.Core.Error;
 
 namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
 {

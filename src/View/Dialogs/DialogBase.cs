@@ -1,7 +1,9 @@
 using Microsoft.AspNetCore.Components.Rendering;
 using NationalInstruments.WebConfiguration.View.Components;
+using NationalInstruments.WebConfiguration.ViewModel;
+using Smart.Blazor;
 
-namespace NationalInstruments.WebConfiguration.View.Dialogs
+namespace NationalInstruments.WebConfiguration.View
 {
     /// <summary>
     /// Provides a base class for the dialogs.
@@ -11,6 +13,64 @@ namespace NationalInstruments.WebConfiguration.View.Dialogs
         /// <inheritdoc />
         protected override void BuildRenderTree(RenderTreeBuilder __builder)
         {
+        }
+    }
+
+    /// <summary>
+    /// A dialog whose window follows the view model's <see cref="DialogViewModel.IsOpened"/>.
+    /// </summary>
+    public abstract class DialogBase<TViewModel> : ViewBase<TViewModel>
+        where TViewModel : DialogViewModel
+    {
+        protected const string EnterKey = "Enter";
+
+        private bool _windowOpened;
+
+        /// <summary>
+        /// The window of the dialog, set by reference capture.
+        /// </summary>
+        protected DialogWindow DialogWindow { get; set; }
+
+        /// <summary>
+        /// The component that gets the focus when the dialog opens.
+        /// </summary>
+        protected virtual BaseComponent FocusComponent => null;
+
+        internal virtual void Open()
+        {
+            ViewModel.IsOpened = true;
+        }
+
+        internal virtual void Close()
+        {
+            ViewModel.IsOpened = false;
+        }
+
+        protected virtual void OnWindowClosed()
+        {
+        }
+
+        /// <summary>
+        /// Opens or closes the window when <see cref="DialogViewModel.IsOpened"/> no longer matches it.
+        /// </summary>
+        protected override void OnAfterRender(bool firstRender)
+        {
+            var window = DialogWindow?.Window;
+            if (window == null || ViewModel.IsOpened == _windowOpened)
+            {
+                return;
+            }
+            _windowOpened = ViewModel.IsOpened;
+            if (_windowOpened)
+            {
+                window.Open();
+                FocusComponent?.Focus();
+            }
+            else
+            {
+                window.Close();
+                OnWindowClosed();
+            }
         }
     }
 }

@@ -3,7 +3,7 @@ using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
 using NationalInstruments.WebConfiguration.View.Components;
 using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration;
-using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration.CertificatesPage;
+using CertificatesPageStrings = NationalInstruments.WebConfiguration.Resources.LocalizedStrings;
 using System;
 using System.Globalization;
 

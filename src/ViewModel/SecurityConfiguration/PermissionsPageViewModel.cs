@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using NationalInstruments.Security.Authentication.Client;
 using NationalInstruments.WebConfiguration.Model.Core;
-using NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration.DialogViewModel.AddListBoxDialogViewModel;
 using static NationalInstruments.WebConfiguration.Resources.LocalizedStrings;
 
 namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
@@ -458,7 +457,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
             try
             {
                 // Permission names are case-sensitive except on Windows.
-                Database.RenamePermission(SelectedPermissionName, newName, enableCaseSensitivePermissions: !DeviceInformation.IsOperatingSystemWindows);
+                Database.RenamePermission(SelectedPermissionName, newName, isLinuxRT: !DeviceInformation.IsOperatingSystemWindows);
                 // The new permission's entry follows the rename so it stays editable.
                 NewPermissionNames.Remove(SelectedPermissionName);
                 NewPermissionNames.Add(newName);

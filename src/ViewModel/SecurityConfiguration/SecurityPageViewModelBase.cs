@@ -110,14 +110,11 @@ namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
                 return;
             }
 
-            (var errorHeader, var errorMessage) = (e is NIAuthAccessForbiddenException authForbiddenEx) switch
+            (var errorHeader, var errorMessage) = e switch
             {
-                true => HandleAccessForbiddenException(authForbiddenEx.Operation),
-                false => (e is NIAuthNotFoundException) switch
-                {
-                    true => ("Security_AuthenticationServiceConnectionFailed_Header", "Security_AuthenticationServiceConnectionFailed_Message"),
-                    false => (null, null)
-                }
+                NIAuthAccessForbiddenException authForbiddenEx => HandleAccessForbiddenException(authForbiddenEx.Operation),
+                NIAuthNotFoundException => ("Security_AuthenticationServiceConnectionFailed_Header", "Security_AuthenticationServiceConnectionFailed_Message"),
+                _ => ((string)null, (string)null)
             };
             // A null header means the exception is neither forbidden nor not-found, so the base
             // class handles it.
@@ -153,7 +150,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
             var showResult = await listDialogResult.ShowAsync(title, caption, items);
             switch (showResult)
             {
-                case MessageBoxResult.OK:
+                case MessageBoxResult.Yes:
                     // OfType filters out any selected item that is not a T instead of throwing on
                     // a bad cast.
                     return listDialogResult.SelectedItems.OfType<T>();

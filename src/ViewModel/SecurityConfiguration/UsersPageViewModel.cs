@@ -394,7 +394,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
         {
             ChangePasswordDialogViewModel dialog = DialogViewModels.ChangePassword;
 
-            if (await dialog.ShowAsync() == MessageBoxResult.OK)
+            if (await dialog.ShowAsync() == MessageBoxResult.Yes)
             {
                 await UpdatePasswordAsync(dialog.NewPassword ?? string.Empty);
             }

@@ -46,7 +46,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
         public override string PageAddress => Address;
 
         /// <inheritdoc/>
-        public override string NavigationMenuDisplayName => Localize("GroupsPage_Title");
+        public override string NavigationMenuDisplayName => Localize("CertificatesPage_Title");
 
         /// <summary>
         /// Gets a list of all the certificate names
@@ -211,7 +211,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
             // The dialog view model itself is passed below as the new certificate data, so it must
             // be shown and confirmed first.
             var answer = await DialogViewModels.AddCertificate.ShowAsync(certificateType);
-            if (answer != MessageBoxResult.OK)
+            if (answer != MessageBoxResult.Yes)
             {
                 return;
             }

@@ -41,6 +41,6 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
         /// <summary>
         /// The hostname is supplied as the format argument, so the title names the target host.
         /// </summary>
-        private string LocalizeTitle(string hostname) => Localize(Resources.LocalizedStrings.RestartDialog_Title, hostname);
+        private string LocalizeTitle(string hostname) => Localize(nameof(Resources.LocalizedStrings.RestartDialog_Title), hostname);
     }
 }
