@@ -7,13 +7,14 @@ public class Program
     public static Task Main(string[] args) => Build(args).RunAsync();
 
     /// <summary>Settings: Device:Address (127.0.0.1), Device:PagePort (5080); the application web
-    /// server listens on the Listen port of its config (WebServerEndpoints.AppServerPort).</summary>
+    /// server listens on the Listen port of its config (8001), or Device:AppServerPort.</summary>
     public static WebApplication Build(string[] args)
     {
         var builder = WebApplication.CreateBuilder(new WebApplicationOptions { Args = args, ContentRootPath = AppContext.BaseDirectory });
         builder.WebHost.UseStaticWebAssets();
         var address = builder.Configuration["Device:Address"] ?? "127.0.0.1";
         var pagePort = builder.Configuration.GetValue("Device:PagePort", 5080);
+        WebServerEndpoints.Configure(builder.Configuration);
         var appPort = WebServerEndpoints.AppServerPort;
         builder.WebHost.UseUrls($"http://{address}:{pagePort}", $"http://{address}:{appPort}");
 

@@ -53,13 +53,21 @@ public static class WebServerEndpoints
         }
     }
 
-    public static void Map(WebApplication app)
+    /// <summary>
+    /// The System web server is the one serving the page; Device:AppServerPort, where set, replaces the
+    /// application web servers' Listen port of the data file.
+    /// </summary>
+    public static void Configure(IConfiguration configuration)
     {
-        // The System web server is the one serving the page.
         lock (State)
         {
-            State.SystemServer = State.SystemServer with { Port = app.Configuration.GetValue("Device:PagePort", State.SystemServer.Port) };
+            State.SystemServer = State.SystemServer with { Port = configuration.GetValue("Device:PagePort", State.SystemServer.Port) };
+            State.ApplicationServers = State.ApplicationServers.Select(s => s with { Port = configuration.GetValue("Device:AppServerPort", s.Port) }).ToList();
         }
+    }
+
+    public static void Map(WebApplication app)
+    {
 
         // Read by the app itself (WebServiceManager), in its formats.
         app.MapGet("/LVWSSysAdmin/WebServers", () =>

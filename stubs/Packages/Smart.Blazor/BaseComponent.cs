@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.JSInterop;
 
 namespace Smart.Blazor
@@ -16,7 +17,8 @@ namespace Smart.Blazor
     {
         private readonly List<string> _addedClasses = new();
         private readonly List<BaseComponent> _children = new();
-        private bool _focusPending;
+        private bool _focusRequested;
+        private bool _focusAfterRender;
         private bool _selectOnFocus;
         private bool _disposed;
 
@@ -65,12 +67,12 @@ namespace Smart.Blazor
         }
 
         /// <summary>
-        /// Focuses the element once the component has rendered again, so an element that is
-        /// shown in the same render can take the focus.
+        /// Focuses the element after the component's next render, so an element that another
+        /// component shows at the same time (an opening window) is visible by then.
         /// </summary>
         public void Focus()
         {
-            _focusPending = true;
+            _focusRequested = true;
             _selectOnFocus = SelectOnFocus;
             RefreshState();
         }
@@ -100,11 +102,22 @@ namespace Smart.Blazor
         protected string CssClass(params string[] componentClasses) =>
             string.Join(" ", componentClasses.Append(Class).Concat(_addedClasses).Where(c => !string.IsNullOrEmpty(c)));
 
+        /// <summary>Renders the component's element.</summary>
+        protected abstract void RenderElement(RenderTreeBuilder builder);
+
+        protected sealed override void BuildRenderTree(RenderTreeBuilder builder)
+        {
+            // A render that is already under way when Focus() is called does not count.
+            _focusAfterRender |= _focusRequested;
+            _focusRequested = false;
+            RenderElement(builder);
+        }
+
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            if (_focusPending)
+            if (_focusAfterRender)
             {
-                _focusPending = false;
+                _focusAfterRender = false;
                 await JSRuntime.InvokeVoidAsync("StubsPackages.focus", Element, _selectOnFocus);
             }
         }

@@ -28,7 +28,7 @@ namespace Smart.Blazor
         private Task OnClickAsync(MouseEventArgs args) =>
             Disabled || Readonly ? Task.CompletedTask : OnClick.InvokeAsync(args);
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void RenderElement(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "button");
             builder.AddMultipleAttributes(1, AdditionalAttributes);

@@ -40,7 +40,7 @@ namespace Smart.Blazor
             return (Checked ? OnCheckValue : OnUncheckValue).InvokeAsync(new Event());
         }
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void RenderElement(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "label");
             builder.AddMultipleAttributes(1, AdditionalAttributes);

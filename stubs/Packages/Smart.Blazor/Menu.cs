@@ -29,7 +29,7 @@ namespace Smart.Blazor
             }
         }
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void RenderElement(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "ul");
             builder.AddMultipleAttributes(1, AdditionalAttributes);

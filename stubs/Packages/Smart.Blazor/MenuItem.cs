@@ -14,7 +14,7 @@ namespace Smart.Blazor
 
         private void OnClick() => Menu.OnItemClicked(this);
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void RenderElement(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "li");
             builder.AddMultipleAttributes(1, AdditionalAttributes);

@@ -12,7 +12,7 @@ namespace Smart.Blazor
         [Parameter]
         public RenderFragment ChildContent { get; set; }
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void RenderElement(RenderTreeBuilder builder)
         {
             builder.OpenElement(0, "li");
             builder.AddMultipleAttributes(1, AdditionalAttributes);

@@ -19,7 +19,7 @@ namespace Smart.Blazor
 
         protected override void Dispose(bool disposing) => Group.RemoveChild(this);
 
-        protected override void BuildRenderTree(RenderTreeBuilder builder)
+        protected override void RenderElement(RenderTreeBuilder builder)
         {
             var selected = Group.Tree.IsSelected(Group.PathOf(this));
             builder.OpenElement(0, "div");
