@@ -56,6 +56,11 @@ namespace NationalInstruments.WebConfiguration.View
         protected override void OnAfterRender(bool firstRender)
         {
             var window = DialogWindow?.Window;
+            if (firstRender && window != null)
+            {
+                // Closing the window itself, without a button, closes the dialog too.
+                window.Closed += (sender, e) => { if (ViewModel.IsOpened) Close(); };
+            }
             if (window == null || ViewModel.IsOpened == _windowOpened)
             {
                 return;

@@ -40,7 +40,7 @@ namespace Smart.Blazor
         /// <summary>Gets the direct child components, in the order they were first rendered.</summary>
         public IEnumerable<BaseComponent> Children => _children;
 
-        /// <summary>Gets or sets the element that <see cref="Focus"/> focuses.</summary>
+        /// <summary>Gets or sets the element that <see cref="Focus"/> focuses, where the component captures one.</summary>
         protected ElementReference Element { get; set; }
 
         /// <summary>Gets whether <see cref="Focus"/> also selects the element's text.</summary>
@@ -107,7 +107,8 @@ namespace Smart.Blazor
 
         protected sealed override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            // A render that is already under way when Focus() is called does not count.
+            // Only a render that starts after Focus() leads to the focus: the after-render step of an
+            // earlier render can still run after Focus() is called.
             _focusAfterRender |= _focusRequested;
             _focusRequested = false;
             RenderElement(builder);
@@ -115,7 +116,8 @@ namespace Smart.Blazor
 
         protected override async Task OnAfterRenderAsync(bool firstRender)
         {
-            if (_focusAfterRender)
+            // Only components that capture an element (Button, CheckBox, the text boxes) can be focused.
+            if (_focusAfterRender && Element.Id != null)
             {
                 _focusAfterRender = false;
                 await JSRuntime.InvokeVoidAsync("StubsPackages.focus", Element, _selectOnFocus);

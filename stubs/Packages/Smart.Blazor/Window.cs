@@ -1,4 +1,4 @@
-// Stands in for Smart.Blazor's Window: a titled <div>, hidden until Open(), that reports when it closes.
+// Stands in for Smart.Blazor's Window: a titled <div> with a close button, hidden until Open(), that reports when it closes.
 using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
@@ -34,7 +34,7 @@ namespace Smart.Blazor
         [Parameter]
         public RenderFragment ChildContent { get; set; }
 
-        /// <summary>Raised when an open window closes.</summary>
+        /// <summary>Raised when an open window closes, by Close() or by the user's click on its close button.</summary>
         public event EventHandler Closed;
 
         public void Open()
@@ -75,11 +75,21 @@ namespace Smart.Blazor
             builder.AddAttribute(8, "onkeypress", OnKeyPress);
             builder.OpenElement(9, "div");
             builder.AddAttribute(10, "class", "smart-window-header");
-            builder.AddContent(11, Label);
+            builder.OpenElement(11, "span");
+            builder.AddAttribute(12, "class", "smart-window-label");
+            builder.AddContent(13, Label);
             builder.CloseElement();
-            builder.OpenElement(12, "div");
-            builder.AddAttribute(13, "class", "smart-window-content");
-            builder.AddContent(14, ChildContent);
+            builder.OpenElement(14, "button");
+            builder.AddAttribute(15, "type", "button");
+            builder.AddAttribute(16, "class", "smart-window-close-button");
+            builder.AddAttribute(17, "aria-label", "Close");
+            builder.AddAttribute(18, "onclick", EventCallback.Factory.Create(this, Close));
+            builder.AddContent(19, "\u00D7");
+            builder.CloseElement();
+            builder.CloseElement();
+            builder.OpenElement(20, "div");
+            builder.AddAttribute(21, "class", "smart-window-content");
+            builder.AddContent(22, ChildContent);
             builder.CloseElement();
             builder.CloseElement();
         }
