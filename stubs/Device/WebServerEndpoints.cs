@@ -146,7 +146,7 @@ public static class WebServerEndpoints
 
         app.MapPost("/niwebserver/certificates", (Subject subject, HttpContext context) => ModifyCertificates(context, () =>
         {
-            using var key = RSA.Create(2048);
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             using var certificate = NewRequest(subject, key).CreateSelfSigned(subject.NotBefore, subject.NotAfter);
             var stored = new Stored(++_lastHandle, certificate.ExportCertificatePem(), key.ExportPkcs8PrivateKeyPem());
             State.Certificates.Add(stored);
@@ -154,7 +154,7 @@ public static class WebServerEndpoints
         }));
         app.MapPost("/niwebserver/signingrequests", (Subject subject, HttpContext context) => ModifyCertificates(context, () =>
         {
-            using var key = RSA.Create(2048);
+            using var key = ECDsa.Create(ECCurve.NamedCurves.nistP256);
             var stored = new Stored(++_lastHandle, NewRequest(subject, key).CreateSigningRequestPem(), key.ExportPkcs8PrivateKeyPem());
             State.SigningRequests.Add(stored);
             return Results.Json(DescribeSigningRequest(stored));
@@ -167,7 +167,7 @@ public static class WebServerEndpoints
                 return Results.Text($"There is no signing request {handle}.", statusCode: StatusCodes.Status404NotFound);
 
             using var certificate = X509Certificate2.CreateFromPem(body.Certificate);
-            using var key = RSA.Create();
+            using var key = ECDsa.Create();
             key.ImportFromPem(request.Key);
             if (!certificate.PublicKey.ExportSubjectPublicKeyInfo().AsSpan().SequenceEqual(key.ExportSubjectPublicKeyInfo()))
                 return Results.Text("The certificate does not match the key of the signing request.", statusCode: StatusCodes.Status400BadRequest);
@@ -238,9 +238,9 @@ public static class WebServerEndpoints
 
     private static string CertificatePath(int handle) => $"certificates/{handle}.crt";
 
-    /// <summary>A server certificate request: the subject's non-empty parts, key usage for TLS servers and the
+    /// <summary>A server certificate request on a P-256 key: the subject's non-empty parts, key usage for TLS servers and the
     /// alternative names (comma-separated host names and IP addresses).</summary>
-    private static CertificateRequest NewRequest(Subject subject, RSA key)
+    private static CertificateRequest NewRequest(Subject subject, ECDsa key)
     {
         // The builder encodes the parts last-added first, so this gives the usual C, ST, L, O, OU, CN.
         var name = new X500DistinguishedNameBuilder();
@@ -251,9 +251,9 @@ public static class WebServerEndpoints
         AddIfGiven(subject.StateName, name.AddStateOrProvinceName);
         AddIfGiven(subject.CountryName, name.AddCountryOrRegion);
 
-        var request = new CertificateRequest(name.Build(), key, HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1);
+        var request = new CertificateRequest(name.Build(), key, HashAlgorithmName.SHA256);
         request.CertificateExtensions.Add(new X509BasicConstraintsExtension(false, false, 0, true));
-        request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature | X509KeyUsageFlags.KeyEncipherment, true));
+        request.CertificateExtensions.Add(new X509KeyUsageExtension(X509KeyUsageFlags.DigitalSignature, true));
         request.CertificateExtensions.Add(new X509EnhancedKeyUsageExtension(new OidCollection { new Oid("1.3.6.1.5.5.7.3.1") }, false));
 
         var altNames = (subject.SubjectAltName ?? string.Empty).Split(',', StringSplitOptions.TrimEntries | StringSplitOptions.RemoveEmptyEntries);

@@ -378,6 +378,9 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement
         }
 
         /// <inheritdoc/>
+        protected override Task RevertCoreAsync() => IsInitializing ? Task.CompletedTask : RefreshAsync();
+
+        /// <inheritdoc/>
         public override Task HandleExceptionAsync(Exception e)
         {
             // Key retrieval failures get a dedicated localized message. Other exceptions go to the

@@ -70,6 +70,8 @@ namespace NationalInstruments.Security.Authentication.Client
                 // The server no longer knows the session.
                 await SetSessionCookieAsync(null);
             }
+            LoggedIn = false;
+            Key = null;
             await UpdatePermissionsAsync(client);
         }
 

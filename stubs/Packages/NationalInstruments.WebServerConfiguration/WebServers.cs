@@ -137,7 +137,7 @@ namespace NationalInstruments.WebServerConfiguration
         internal static void CheckPort(int port, IEnumerable<int> portsInUse)
         {
             if (port < 1 || port > 65535)
-                throw new VirtualHostPortOutOfRangeException($"The port {port} is out of range: use 1 to 65535.");
+                throw new VirtualHostPortOutOfRangeException($"The port {port} is out of range.");
             if (portsInUse.Contains(port))
                 throw new VirtualHostPortAlreadyInUseException($"The port {port} is already in use.");
         }
