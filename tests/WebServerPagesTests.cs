@@ -112,11 +112,7 @@ public class WebServerPagesTests : BunitContext
         JSInterop.Mode = JSRuntimeMode.Loose;
         Services.AddServices(DeviceFixture.BaseAddress);
         await Program.InitializeServicesAsync(Services);
-        // The authenticator is one for the process, but an earlier test's session is not on this test's client.
-        var login = Services.GetRequiredService<ILoginService>();
-        if (login.LoggedIn)
-            await login.LogOutAsync();
-        Assert.True(await login.LogInAsync("admin", string.Empty));
+        Assert.True(await Services.GetRequiredService<ILoginService>().LogInAsync("admin", string.Empty));
         _dialogs = Services.GetRequiredService<DialogViewModelProvider>();
         var page = Services.GetRequiredService<TPage>();
         await page.InitializeAsync();
