@@ -5,7 +5,6 @@ using System.Collections.Concurrent;
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using NationalInstruments.Security.Authentication.Client;
 
 namespace Device;
@@ -15,8 +14,8 @@ public static class AuthEndpoints
     private const string SessionCookie = "NIAuthSession";
     private static readonly ConcurrentDictionary<string, Session> Sessions = new();
     private static readonly object DatabaseLock = new();
-    private static AuthDB2 _database = Load<AuthDB2>("auth.json");
-    private static ApiKeyState _apiKey = Load<ApiKeyState>("apikey.json");
+    private static AuthDB2 _database = Program.LoadData<AuthDB2>("auth.json");
+    private static ApiKeyState _apiKey = Program.LoadData<ApiKeyState>("apikey.json");
     private static int _changeNumber;
 
     /// <summary>Whether the session of this request holds the permission.</summary>
@@ -187,9 +186,6 @@ public static class AuthEndpoints
         aes.Key = SHA256.HashData(sessionKey);
         return aes;
     }
-
-    private static T Load<T>(string file) =>
-        JsonSerializer.Deserialize<T>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", file)), JsonSerializerOptions.Web);
 
     /// <summary>A session; Username is null for the anonymous one of an encrypt-key channel.</summary>
     private sealed record Session(string Username, byte[] Key);

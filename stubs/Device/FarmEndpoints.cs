@@ -3,7 +3,6 @@
 using System.Globalization;
 using System.Net;
 using System.Text;
-using System.Text.Json;
 using System.Xml.Linq;
 
 namespace Device;
@@ -95,9 +94,7 @@ public static class FarmEndpoints
         public List<PropertyRecord> Properties { get; set; }
     }
 
-    private static readonly FarmData Farm = JsonSerializer.Deserialize<FarmData>(
-        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "farm.json")),
-        new JsonSerializerOptions { ReadCommentHandling = JsonCommentHandling.Skip });
+    private static readonly FarmData Farm = Program.LoadData<FarmData>("farm.json");
 
     /// <summary>Every endpoint but OpenSession, called with the request's form and its open session.</summary>
     private static readonly Dictionary<string, Func<IFormCollection, SessionRecord, IResult>> Endpoints = new()

@@ -1,5 +1,7 @@
 // The device stand-in: replaces the device's web servers. It hosts the built app on the page port and
 // answers every endpoint the app calls, on the page port and on the application web server port.
+using System.Text.Json;
+
 namespace Device;
 
 public class Program
@@ -47,4 +49,10 @@ public class Program
         app.MapFallbackToFile("index.html");
         return app;
     }
+
+    private static readonly JsonSerializerOptions DataOptions = new(JsonSerializerOptions.Web) { ReadCommentHandling = JsonCommentHandling.Skip };
+
+    /// <summary>Reads a starting state from Data/; each file says at its top what it holds.</summary>
+    public static T LoadData<T>(string file) =>
+        JsonSerializer.Deserialize<T>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", file)), DataOptions);
 }

@@ -14,8 +14,7 @@ public static class SystemEndpoints
     /// <summary>Filter: tag name to value; an item matches when it holds each tag with an equal value.</summary>
     private record SearchQuery(string TargetUri, Dictionary<string, JsonElement> Filter);
 
-    private static readonly Identity Details = JsonSerializer.Deserialize<Identity>(
-        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "system.json")), JsonSerializerOptions.Web);
+    private static readonly Identity Details = Program.LoadData<Identity>("system.json");
 
     /// <summary>Settings Device:FarmAvailable (true), Device:ShowIncompleteFeatures, Device:HideWebServicesPages and
     /// Device:HideWebServerPages (false) fill the webServerConfiguration part of the system details.</summary>

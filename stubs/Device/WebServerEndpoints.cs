@@ -36,8 +36,7 @@ public static class WebServerEndpoints
         public List<Stored> SigningRequests { get; set; }
     }
 
-    private static readonly Settings State = JsonSerializer.Deserialize<Settings>(
-        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "webservers.json")), JsonSerializerOptions.Web);
+    private static readonly Settings State = Program.LoadData<Settings>("webservers.json");
 
     private static int _lastHandle = State.Certificates.Concat(State.SigningRequests).Select(s => s.Handle).DefaultIfEmpty(0).Max();
 

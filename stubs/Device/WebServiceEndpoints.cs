@@ -3,7 +3,6 @@
 using System.Globalization;
 using System.Security.Cryptography;
 using System.Text;
-using System.Text.Json;
 using System.Xml.Linq;
 using Microsoft.AspNetCore.Http.Features;
 
@@ -23,8 +22,7 @@ public static class WebServiceEndpoints
         public RoutingTemplate[] RoutingTemplates { get; set; }
     }
 
-    private static readonly List<Service> Services = JsonSerializer.Deserialize<List<Service>>(
-        File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Data", "webservices.json")));
+    private static readonly List<Service> Services = Program.LoadData<List<Service>>("webservices.json");
 
     public static void Map(WebApplication app, int appPort)
     {
