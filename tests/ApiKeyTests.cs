@@ -3,7 +3,6 @@ using System.Security.Cryptography;
 using System.Text;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
-using NationalInstruments.WebConfiguration.Model.Core;
 using NationalInstruments.WebConfiguration.Model.WebServiceManagement;
 using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration;
 using Xunit;
@@ -20,14 +19,7 @@ public class ApiKeyTests : BunitContext
     [Fact]
     public async Task GeneratedKeyAndWindowAreSavedAndReloaded()
     {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(Services);
-        // An earlier test's login is kept by the shared authenticator, but not by this test's client.
-        var login = Services.GetRequiredService<ILoginService>();
-        if (login.LoggedIn)
-            await login.LogOutAsync();
-        Assert.True(await login.LogInAsync("admin", string.Empty));
+        await TestApp.StartAsync(this, "admin");
         var page = Services.GetRequiredService<ApiKeysPageViewModel>();
         await page.InitializeAsync();
         var loadedAccessId = page.AccessId;

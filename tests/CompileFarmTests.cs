@@ -127,9 +127,7 @@ public class CompileFarmTests : BunitContext
     private async Task<TPage> OpenAsync<TPage>()
         where TPage : CompileFarmPageViewModel
     {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(Services);
+        await TestApp.StartAsync(this);
         _client = Services.GetRequiredService<ICompileFarmClientService>();
         var page = Services.GetRequiredService<TPage>();
         // A refresh started by the session's opening may still run; then BeginRefresh adds none and this waits for it.

@@ -17,7 +17,7 @@ public class LoginAndNavigationTests : BunitContext
     [Fact]
     public async Task LogInRefusesAWrongPasswordThenLogsInAndOut()
     {
-        var login = await StartLoggedOutAsync();
+        var login = await TestApp.StartAsync(this);
         var changes = 0;
         login.SessionStateChanged += (s, e) => changes++;
 
@@ -43,8 +43,7 @@ public class LoginAndNavigationTests : BunitContext
     [Fact]
     public async Task LeavingADirtyPageAsksThenCancelStaysNoRevertsYesSaves()
     {
-        var login = await StartLoggedOutAsync();
-        Assert.True(await login.LogInAsync("admin", string.Empty));
+        await TestApp.StartAsync(this, "admin");
         var database = Services.GetRequiredService<IAuthenticatorDatabaseService>();
         await database.RevertAsync();
         var user = database.NewUser("erin" + Guid.NewGuid().ToString("N")[..8], string.Empty);
@@ -81,19 +80,5 @@ public class LoginAndNavigationTests : BunitContext
         Assert.False(messageBox.IsOpened);
         await database.RevertAsync();
         Assert.Equal("kept", database.Users.Single(u => u.Name == user.Name).Comments);
-    }
-
-    /// <summary>Starts the app's services as the page does, logged out (the authenticator is process-wide).</summary>
-    private async Task<ILoginService> StartLoggedOutAsync()
-    {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(Services);
-        var login = Services.GetRequiredService<ILoginService>();
-        if (login.LoggedIn)
-        {
-            await login.LogOutAsync();
-        }
-        return login;
     }
 }

@@ -11,9 +11,7 @@ public class MainWindowTests : BunitContext
     [Fact]
     public async Task MainWindowShowsTheHostNameAndTheNavigationMenu()
     {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(Services);
+        await TestApp.StartAsync(this);
 
         var mainWindow = Render<MainLayout>();
 

@@ -17,7 +17,7 @@ public class SecurityPagesTests : BunitContext
     [Fact]
     public async Task UsersPageAddsAUserWithPasswordGroupAndPermission()
     {
-        await LogInAsync(this, "admin", string.Empty);
+        await TestApp.StartAsync(this, "admin");
         var page = Services.GetRequiredService<UsersPageViewModel>();
         await page.InitializeAsync();
         var name = UniqueName("alice");
@@ -45,13 +45,13 @@ public class SecurityPagesTests : BunitContext
         Assert.Contains("Reboot (from operators)", permissions);
         Assert.Equal("From QA", comments);
         await using var app = new BunitContext();
-        await LogInAsync(app, name, "Secret1");
+        await TestApp.StartAsync(app, name, "Secret1");
     }
 
     [Fact]
     public async Task GroupsPageAddsAndRemovesAMemberAndAPermission()
     {
-        await LogInAsync(this, "admin", string.Empty);
+        await TestApp.StartAsync(this, "admin");
         var database = Services.GetRequiredService<IAuthenticatorDatabaseService>();
         await database.RevertAsync();
         var user = database.NewUser(UniqueName("grace"), string.Empty).Name;
@@ -86,7 +86,7 @@ public class SecurityPagesTests : BunitContext
     [Fact]
     public async Task PermissionsPageAddsARenamedPermissionWithComments()
     {
-        var login = await LogInAsync(this, "admin", string.Empty);
+        var login = await TestApp.StartAsync(this, "admin");
         var page = Services.GetRequiredService<PermissionsPageViewModel>();
         await page.InitializeAsync();
         var name = UniqueName("ReadLogs");
@@ -113,7 +113,7 @@ public class SecurityPagesTests : BunitContext
     [Fact]
     public async Task AnEmptyOrDuplicateNameShowsTheNameErrorAndBlocksSaving()
     {
-        await LogInAsync(this, "admin", string.Empty);
+        await TestApp.StartAsync(this, "admin");
         var users = Services.GetRequiredService<UsersPageViewModel>();
         await users.InitializeAsync();
         await users.AddUserAsync();
@@ -141,7 +141,7 @@ public class SecurityPagesTests : BunitContext
     [Fact]
     public async Task ASessionWhoseUserLostGetDBAndSetDBIsRefusedWithTheProjectsMessages()
     {
-        var login = await LogInAsync(this, "admin", string.Empty);
+        var login = await TestApp.StartAsync(this, "admin");
         var database = Services.GetRequiredService<IAuthenticatorDatabaseService>();
         await database.RevertAsync();
         var name = database.NewUser(UniqueName("dave"), string.Empty, ["everyone"], ["GetDB", "SetDB"]).Name;
@@ -170,28 +170,12 @@ public class SecurityPagesTests : BunitContext
         Assert.True(Services.GetRequiredService<UsersPageViewModel>().ShowSingleUsersView);
     }
 
-    /// <summary>Starts the app's services as the page does and logs in with the app's own client.</summary>
-    private static async Task<ILoginService> LogInAsync(BunitContext app, string user, string password)
-    {
-        app.JSInterop.Mode = JSRuntimeMode.Loose;
-        app.Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(app.Services);
-        var login = app.Services.GetRequiredService<ILoginService>();
-        // The authenticator is process-wide: a login of an earlier test holds no session of this client.
-        if (login.LoggedIn)
-        {
-            await login.LogOutAsync();
-        }
-        Assert.True(await login.LogInAsync(user, password));
-        return login;
-    }
-
     /// <summary>Opens the page in a fresh start of the app, as a reload of the browser does, logged in as admin.</summary>
     private static async Task<T> ReloadAsync<TPage, T>(Func<TPage, T> read)
         where TPage : RevertiblePageViewModel
     {
         await using var app = new BunitContext();
-        await LogInAsync(app, "admin", string.Empty);
+        await TestApp.StartAsync(app, "admin");
         var page = app.Services.GetRequiredService<TPage>();
         await page.InitializeAsync();
         return read(page);

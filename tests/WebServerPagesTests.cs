@@ -3,7 +3,6 @@ using System.Security.Cryptography.X509Certificates;
 using Bunit;
 using Microsoft.AspNetCore.Components;
 using Microsoft.Extensions.DependencyInjection;
-using NationalInstruments.WebConfiguration.Model.Core;
 using NationalInstruments.WebConfiguration.Model.WebServerConfiguration;
 using NationalInstruments.WebConfiguration.ViewModel;
 using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration;
@@ -109,10 +108,7 @@ public class WebServerPagesTests : BunitContext
     private async Task<TPage> OpenAsync<TPage>()
         where TPage : RevertiblePageViewModel
     {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(Services);
-        Assert.True(await Services.GetRequiredService<ILoginService>().LogInAsync("admin", string.Empty));
+        await TestApp.StartAsync(this, "admin");
         _dialogs = Services.GetRequiredService<DialogViewModelProvider>();
         var page = Services.GetRequiredService<TPage>();
         await page.InitializeAsync();

@@ -1,6 +1,5 @@
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
-using NationalInstruments.WebConfiguration.Model.Core;
 using NationalInstruments.WebConfiguration.Model.WebServiceManagement;
 using NationalInstruments.WebConfiguration.ViewModel;
 using NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement;
@@ -61,14 +60,7 @@ public class WebServicesTests : BunitContext
     /// <summary>Joins the services as Program does, logs in as admin and gives the page's view model.</summary>
     private async Task<WebServiceManagementPageViewModel> LoggedInPageAsync()
     {
-        JSInterop.Mode = JSRuntimeMode.Loose;
-        Services.AddServices(DeviceFixture.BaseAddress);
-        await Program.InitializeServicesAsync(Services);
-        // An earlier test's login is kept by the shared authenticator, but not by this test's client.
-        var login = Services.GetRequiredService<ILoginService>();
-        if (login.LoggedIn)
-            await login.LogOutAsync();
-        Assert.True(await login.LogInAsync("admin", string.Empty));
+        await TestApp.StartAsync(this, "admin");
         return Services.GetRequiredService<WebServiceManagementPageViewModel>();
     }
 }
