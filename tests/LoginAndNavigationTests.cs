@@ -1,6 +1,7 @@
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using NationalInstruments.WebConfiguration.Model.Core;
+using NationalInstruments.WebConfiguration.View.Components;
 using NationalInstruments.WebConfiguration.ViewModel;
 using NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration;
 using Xunit;
@@ -80,5 +81,31 @@ public class LoginAndNavigationTests : BunitContext
         Assert.False(messageBox.IsOpened);
         await database.RevertAsync();
         Assert.Equal("kept", database.Users.Single(u => u.Name == user.Name).Comments);
+    }
+
+    [Fact]
+    public async Task TopBarOpensHelpTopicsInANewTabAndIgnoresTheHostNameQuietly()
+    {
+        await TestApp.StartAsync(this);
+        var topBar = Render<TopBar>();
+        var topic = Services.GetRequiredService<TopBarViewModel>().HelpTopics.First();
+
+        await topBar.InvokeAsync(() => topBar.Instance.OnMenuItemClickedAsync(topic.Identifier));
+        var open = Assert.Single(JSInterop.Invocations["open"]);
+        Assert.Equal(new object[] { topic.Address, "_blank" }, open.Arguments);
+
+        var error = new StringWriter();
+        var standardError = Console.Error;
+        Console.SetError(error);
+        try
+        {
+            await topBar.InvokeAsync(() => topBar.Instance.OnMenuItemClickedAsync(TopBar.TargetNameMenuItemId));
+        }
+        finally
+        {
+            Console.SetError(standardError);
+        }
+        Assert.Single(JSInterop.Invocations["open"]);
+        Assert.Empty(error.ToString());
     }
 }

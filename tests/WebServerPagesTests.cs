@@ -2,8 +2,10 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using Bunit;
 using Microsoft.AspNetCore.Components;
+using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using NationalInstruments.WebConfiguration.Model.WebServerConfiguration;
+using NationalInstruments.WebConfiguration.View.WebServerConfiguration;
 using NationalInstruments.WebConfiguration.ViewModel;
 using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration;
 using Xunit;
@@ -102,6 +104,30 @@ public class WebServerPagesTests : BunitContext
             await page.RemoveSelectedCertificateAsync();
             Assert.DoesNotContain(name, page.CertificateNames);
         }
+    }
+
+    [Fact]
+    public async Task CertificateDialogSubmitsOnEnterOnlyWithACommonNameAndUsesTheNameJustTyped()
+    {
+        var page = await OpenAsync<CertificatesPageViewModel>();
+        var view = Render<CertificatesPage>();
+        var count = page.CertificateNames.Count();
+        var commonName = "cn-" + Guid.NewGuid().ToString("N")[..8];
+
+        var adding = view.FindAll("button.listbox-edit-button")[0].ClickAsync(new MouseEventArgs());
+        view.WaitForAssertion(() => Assert.False(view.Find("#" + AddCertificateDialog.WindowId).HasAttribute("hidden")));
+        view.Find("#" + AddCertificateDialog.CommonNameId).Input(string.Empty);
+        await view.Find("#" + AddCertificateDialog.WindowId).KeyPressAsync(new KeyboardEventArgs { Key = "Enter" });
+        Assert.True(_dialogs.AddCertificate.IsOpened);
+        Assert.Equal(count, page.CertificateNames.Count());
+
+        view.Find("#" + AddCertificateDialog.CommonNameId).Input(commonName);
+        await view.Find("#" + AddCertificateDialog.WindowId).KeyPressAsync(new KeyboardEventArgs { Key = "Enter" });
+        await adding.WaitAsync(TimeSpan.FromSeconds(10));
+        var name = Assert.Single(page.CertificateNames, n => n.StartsWith(commonName + " "));
+
+        page.SelectCertificateByName(name);
+        await page.RemoveSelectedCertificateAsync();
     }
 
     /// <summary>Logs in as admin, joins the services as Program does and opens the page's view model.</summary>

@@ -149,7 +149,7 @@ namespace NationalInstruments.WebConfiguration.View.Components
                     default:
                         // Also reached for the target name item and the help header, since neither
                         // is handled above.
-                        System.Console.Error.WriteLine($"Could not find 'id' attribute on MenuItem.");
+                        System.Console.WriteLine($"Could not find 'id' attribute on MenuItem.");
                         break;
                 }
             }

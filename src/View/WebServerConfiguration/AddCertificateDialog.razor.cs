@@ -47,8 +47,8 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
 
         private void OnKeyPress(KeyboardEventArgs args)
         {
-            // Enter calls OnClickYes directly and does not check CanSubmit. It can therefore reach
-            // OnClickYes while the OK button is disabled.
+            // Enter calls OnClickYes directly; the view model checks CanSubmit, as the disabled OK
+            // button does.
             if (args.Key == EnterKey)
             {
                 ViewModel.OnClickYes();
@@ -118,7 +118,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
 
         private void BuildLabeledTextBox(RenderTreeBuilder builder, int sequence, string inputId, string label, string value, Action<string> valueChanged)
         {
-            // A region gives each call its own sequence space. The same literal numbers 0 to 8 can
+            // A region gives each call its own sequence space. The same literal numbers 0 to 9 can
             // repeat in every call without clashing with the caller's numbers or with each other.
             builder.OpenRegion(sequence);
             builder.OpenElement(0, "div");
@@ -133,6 +133,9 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             // Creating the callback with this as receiver makes the dialog re-render after each
             // edit. That keeps CanSubmit and the OK button's Disabled state current.
             builder.AddAttribute(8, "ValueChanged", EventCallback.Factory.Create<string>(this, valueChanged));
+            // Each keystroke reaches the view model too, so Enter, which comes before the input's
+            // change event, submits the text just typed.
+            builder.AddAttribute(9, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, e => valueChanged((string)e.Value)));
             builder.CloseComponent();
             builder.CloseElement();
             builder.CloseRegion();

@@ -200,6 +200,15 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
             ValidUntil = ValidFrom + TimeSpan.FromDays(120);
         }
 
+        internal override void OnClickYes()
+        {
+            // Yes is ignored while the common name is empty, so the awaiting task stays pending.
+            if (CanSubmit)
+            {
+                base.OnClickYes();
+            }
+        }
+
         /// <summary>Shows this dialog.</summary>
         /// <param name="certificateType"></param>
         /// <returns>
