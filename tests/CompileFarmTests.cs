@@ -1,6 +1,8 @@
+using System.Xml.Serialization;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using NationalInstruments.WebConfiguration.Model.CompileFarm;
+using NationalInstruments.WebConfiguration.Model.Core;
 using NationalInstruments.WebConfiguration.ViewModel;
 using NationalInstruments.WebConfiguration.ViewModel.CompileFarm;
 using Xunit;
@@ -121,6 +123,21 @@ public class CompileFarmTests : BunitContext
         Assert.True(errorDialog.IsOpened);
         Assert.Equal($"The compile farm reported an error: Job {finished} is finished, which does not allow this request.", errorDialog.Caption);
         Assert.Equal("Pending Jobs", page.NavigationMenuDisplayName);
+
+        // The next login opens a session again and clears the error.
+        var announced = new List<string>();
+        console.PropertyChanged += (sender, e) => announced.Add(e.PropertyName);
+        await RefreshedAfterAsync(() => Services.GetRequiredService<ILoginService>().LogInAsync("admin", string.Empty));
+        Assert.True(page.IsConnected);
+        Assert.False(console.HasError);
+        Assert.Contains(nameof(console.HasError), announced);
+    }
+
+    [Fact]
+    public void TheInternalUndefinedErrorCodeIsReadFromAReply()
+    {
+        var reply = new XmlSerializer(typeof(ResponseArgs)).Deserialize(new StringReader("<Response><Result>-123398</Result></Response>"));
+        Assert.Equal(FarmResult.InternalUndefinedError, ((ResponseArgs)reply).Result);
     }
 
     /// <summary>Joins the services as Program does and gives the page's view model after a refresh of the farm.</summary>

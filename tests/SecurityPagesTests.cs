@@ -107,7 +107,7 @@ public class SecurityPagesTests : BunitContext
         });
         Assert.Contains(name, names);
         Assert.Equal("Read the device logs", comments);
-        Assert.Equal(["administrators", "everyone"], groups);
+        Assert.Equal(["administrators"], groups);
     }
 
     [Fact]
@@ -144,10 +144,10 @@ public class SecurityPagesTests : BunitContext
         var login = await TestApp.StartAsync(this, "admin");
         var database = Services.GetRequiredService<IAuthenticatorDatabaseService>();
         await database.RevertAsync();
-        var name = database.NewUser(UniqueName("dave"), string.Empty, ["everyone"], ["GetDB", "SetDB"]).Name;
+        var name = database.NewUser(UniqueName("dave"), "Secret1", ["everyone"], ["GetDB", "SetDB"]).Name;
         await database.SaveAsync();
         await login.LogOutAsync();
-        Assert.True(await login.LogInAsync(name, string.Empty));
+        Assert.True(await login.LogInAsync(name, "Secret1"));
         var page = Services.GetRequiredService<GroupsPageViewModel>();
         await page.InitializeAsync();
         var error = Services.GetRequiredService<ErrorDialogViewModel>();
@@ -165,7 +165,7 @@ public class SecurityPagesTests : BunitContext
         Assert.Equal("You do not have permission to change the security settings.", error.Caption);
 
         await login.LogOutAsync();
-        Assert.True(await login.LogInAsync(name, string.Empty));
+        Assert.True(await login.LogInAsync(name, "Secret1"));
         Assert.True(page.LoginRequired);
         Assert.True(Services.GetRequiredService<UsersPageViewModel>().ShowSingleUsersView);
     }

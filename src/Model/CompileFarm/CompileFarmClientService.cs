@@ -151,7 +151,7 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
         internal async Task OpenSessionAsync()
         {
             // Once any request has failed, ResponseException stays set and no later call here
-            // opens a session, since nothing in this class clears it.
+            // opens a session until the next login clears it.
             if (IsConnected || !IsServiceAvailable || ResponseException != null)
             {
                 return;
@@ -406,6 +406,7 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
         {
             if (_loginService.LoggedIn)
             {
+                ResponseException = null;
                 _ = OpenSessionAsync();
             }
         }

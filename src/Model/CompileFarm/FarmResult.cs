@@ -415,13 +415,13 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
 		/// <summary>
 		/// An internal/undefined error occurred in the Service or connectio to the Service.
 		/// </summary>
-		[XmlEnum(Name = "-123498")]
+		[XmlEnum(Name = "-123398")]
 		InternalUndefinedError = -123398,
 
 		/// <summary>
 		/// The last <see cref="InternalError"/>
 		/// </summary>
-		[XmlEnum(Name = "123499")]
+		[XmlEnum(Name = "-123399")]
 		LastInternalError = -123399
 	}
 } //NationalInstruments.WebConfiguration.Model.CompileFarm

@@ -25,7 +25,7 @@ namespace NationalInstruments.WebConfiguration.Model.Core
             User3 user = NewItem(name, allUsers);
             user.Comments = string.Empty;
 
-            user.PasswordHash = NIAuthenticator.GetPasswordHash(user.Name, string.Empty);
+            user.PasswordHash = NIAuthenticator.GetPasswordHash(user.Name, password);
 
             user.LastChanged = (long)DateTime.UtcNow.Subtract(new DateTime(1970, 1, 1, 0, 0, 0, DateTimeKind.Utc)).TotalSeconds;
             allUsers.Add(user);
@@ -46,8 +46,6 @@ namespace NationalInstruments.WebConfiguration.Model.Core
             // "administrators" and "admin" always get permission to administer the new permission
             GrantPermissions(LookupItem("administrators", groups), new[] { permission.Name });
             GrantPermissions(LookupItem("admin", users), new[] { permission.Name });
-
-            GrantPermissions(LookupItem("everyone", groups), new[] { permission.Name });
 
             return permission;
         }

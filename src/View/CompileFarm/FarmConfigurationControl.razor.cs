@@ -30,10 +30,9 @@ namespace NationalInstruments.WebConfiguration.View.CompileFarm
 
     protected override void Dispose(bool disposing)
     {
-      // Dispose assumes the first render happened; if it did not, the CheckBox references are
-      // still null.
-      AutoRefreshCheckBox.Changed -= AutoRefreshCheckBox_Changed;
-      AllowExternalConnectionsCheckBox.Changed -= AllowExternalConnections_Changed;
+      // Before the first render the CheckBox references are still null and no handler is attached.
+      AutoRefreshCheckBox?.Changed -= AutoRefreshCheckBox_Changed;
+      AllowExternalConnectionsCheckBox?.Changed -= AllowExternalConnections_Changed;
 
       base.Dispose(disposing);
     }

@@ -139,6 +139,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.CompileFarm
             // Keeps the checkbox in sync with the server after each refresh, overwriting any local
             // change not yet sent.
             AllowExternalConnections = _compileFarmClient.AllowExternalConnections;
+            OnPropertyChanged(nameof(HasError));
         }
     }
 }

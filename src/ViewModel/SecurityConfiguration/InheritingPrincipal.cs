@@ -254,7 +254,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
             foreach (var user in users)
             {
                 // Check if the user has the permission directly
-                if (user.Permissions.Permission.Contains(permissionName))
+                if (user.Permissions?.Permission.Contains(permissionName) == true)
                 {
                     // Direct holders skip the group lookup, so their display name never lists
                     // groups.

@@ -261,7 +261,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.SecurityConfiguration
                 }
 
                 // Get the permissions from the groups the user is a part of
-                var groupPermissions = Database.Groups.Where(g => g.Users.User.Contains(LoginService.UserName)).SelectMany(g => g.Permissions.Permission);
+                var groupPermissions = Database.Groups.Where(g => g.Users.User.Contains(loggedInUser.Name)).SelectMany(g => g.Permissions.Permission);
                 return groupPermissions.Concat(loggedInUser.Permissions.Permission).Distinct();
             }
             // Without GetDB permission the database cannot be read, so the permissions reported by
