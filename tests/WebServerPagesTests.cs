@@ -5,6 +5,7 @@ using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Web;
 using Microsoft.Extensions.DependencyInjection;
 using NationalInstruments.WebConfiguration.Model.WebServerConfiguration;
+using NationalInstruments.WebConfiguration.View.Components;
 using NationalInstruments.WebConfiguration.View.WebServerConfiguration;
 using NationalInstruments.WebConfiguration.ViewModel;
 using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration;
@@ -72,6 +73,16 @@ public class WebServerPagesTests : BunitContext
         // Not a port caption: the address checks come after the port-parsing ones.
         await page.SetSelectedVirtualHostListenOnAllInterfacesAsync(false);
         Assert.StartsWith("The IP address family is not supported.", await RefusedAsync(() => page.SetSelectedVirtualHostIpAddressAsync("::1")));
+    }
+
+    [Fact]
+    public void AnInputTextBoxBoundToANullStringTakesTheNextValue()
+    {
+        var box = Render<InputTextBox>(p => p.Add(b => b.Value, null));
+
+        box.Render(p => p.Add(b => b.Value, "8080"));
+
+        Assert.Equal("8080", box.Find("input").GetAttribute("value"));
     }
 
     [Fact]

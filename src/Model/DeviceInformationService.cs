@@ -147,23 +147,32 @@ namespace NationalInstruments.WebConfiguration.Model.Core
         private async Task<JsonDocument> GetSystemDetailsJsonAsync()
         {
             string url = _httpClient.BaseAddress.GetLeftPart(UriPartial.Authority) + "/nisysdetails/system";
-            using (var response = await _httpClient.GetAsync(url))
+            try
             {
-                if (response?.Content == null || response.StatusCode != HttpStatusCode.OK)
-                    return null;
-
-                using (var stream = await response.Content.ReadAsStreamAsync())
+                using (var response = await _httpClient.GetAsync(url))
                 {
-                    try
-                    {
-                        var document = await JsonDocument.ParseAsync(stream);
-                        return document;
-                    }
-                    catch (JsonException)
-                    {
+                    if (response?.Content == null || response.StatusCode != HttpStatusCode.OK)
                         return null;
+
+                    using (var stream = await response.Content.ReadAsStreamAsync())
+                    {
+                        try
+                        {
+                            var document = await JsonDocument.ParseAsync(stream);
+                            return document;
+                        }
+                        catch (JsonException)
+                        {
+                            return null;
+                        }
                     }
                 }
+            }
+            catch (HttpRequestException)
+            {
+                // The nisysdetails endpoint is not reachable / the browser blocked the request.
+                // Continue on, use System API information, if available.
+                return null;
             }
         }
 

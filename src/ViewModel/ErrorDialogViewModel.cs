@@ -93,8 +93,12 @@ namespace NationalInstruments.WebConfiguration.ViewModel
             Show(caption, title);
 
             // The source is created after IsOpened is set, so a close that happens inside Show
-            // would not complete it.
-            _dialogCloseSource = new TaskCompletionSource<bool>();
+            // would not complete it. A source still pending is kept, so one close completes every
+            // caller that waits on the dialog.
+            if (_dialogCloseSource == null || _dialogCloseSource.Task.IsCompleted)
+            {
+                _dialogCloseSource = new TaskCompletionSource<bool>();
+            }
             await _dialogCloseSource.Task;
             // Setting IsOpened to false again after a close leaves the value unchanged.
             IsOpened = false;

@@ -38,8 +38,8 @@ namespace NationalInstruments.WebConfiguration.View.Components
             {
                 // Returning early on an equal value keeps ValueChanged from firing when the parent
                 // pushes the same value back through binding, which would otherwise cause a
-                // callback loop. Throws if _value is null, so never assign null here.
-                if (_value.Equals(value)) { return; }
+                // callback loop.
+                if (string.Equals(_value, value)) { return; }
                 _value = value;
                 // The task is not awaited; a handler that fails asynchronously is not observed by
                 // this setter.

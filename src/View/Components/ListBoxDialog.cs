@@ -23,11 +23,10 @@ namespace NationalInstruments.WebConfiguration.View.Components
 
         private void OnKeyPress(KeyboardEventArgs args)
         {
-            // Enter submits the same way as the OK button, but without checking CanSubmit, which
-            // only disables the button.
+            // Enter submits the same way as the OK button; the view model's OnClickYes checks
+            // CanSubmit, as the disabled OK button does.
             if (args.Key == EnterKey)
             {
-                // Called even when the OK button is disabled.
                 ViewModel.OnClickYes();
             }
         }

@@ -168,9 +168,8 @@ namespace NationalInstruments.WebConfiguration.View.Components
         /// </summary>
         protected override void Dispose(bool disposing)
         {
-            // Throws if the dialog is disposed before the username box was rendered and its
-            // reference assigned.
-            _usernameTextBox.Dispose();
+            // The username box is not yet there if the dialog is disposed before it was rendered.
+            _usernameTextBox?.Dispose();
             base.Dispose(disposing);
         }
 
