@@ -15,7 +15,7 @@ namespace NationalInstruments.WebConfiguration.Tests;
 
 /// <summary>
 /// The Servers and Certificates pages against the stand-in's web servers (stubs/Device/Data/webservers.json), logged in
-/// as admin. Only these tests change the web servers; the certificates test removes what it creates.
+/// as admin. Only these tests change the web servers; the tests that add certificates remove them.
 /// </summary>
 [Collection(DeviceCollection.Name)]
 public class WebServerPagesTests : BunitContext
@@ -44,7 +44,7 @@ public class WebServerPagesTests : BunitContext
         page.SelectVirtualHostByName(name);
         Assert.Equal("9443", page.SelectedVirtualHost.Port);
 
-        await page.RemoveSelectedVirtualHostAsync();
+        await Assert.PropertyChangedAsync(page, nameof(page.VirtualHostNames), page.RemoveSelectedVirtualHostAsync);
         await AnswerAsync(page.SaveAsync(), _dialogs.MessageBox, _dialogs.MessageBox.OnClickNo);
         await page.RevertAsync();
         Assert.DoesNotContain(name, page.VirtualHostNames);
@@ -61,7 +61,7 @@ public class WebServerPagesTests : BunitContext
         Assert.StartsWith("A port must be a number.", await RefusedAsync(() => page.SetHttpPortAsync("80a")));
         Assert.Equal(port, page.HttpPort);
 
-        // The device holds no certificate (the certificates test removes its own).
+        // The device holds no certificate (the tests that add one remove it).
         Assert.StartsWith("Select a certificate to enable SSL.", await RefusedAsync(() => page.SetSslEnabledAsync(true)));
         Assert.False(page.SslEnabled);
 
@@ -86,9 +86,38 @@ public class WebServerPagesTests : BunitContext
     }
 
     [Fact]
+    public async Task ApplicationHttpCheckboxLooksDisabledOnlyWhileHttpCannotBeTurnedOff()
+    {
+        var certificates = await OpenAsync<CertificatesPageViewModel>();
+        var certificate = await AddAsync(certificates, CertificateType.SelfSigned);
+        var view = Render<ServersPage>();
+        var page = Services.GetRequiredService<ServersPageViewModel>();
+        view.WaitForAssertion(() => Assert.Contains(certificate, page.CertificateNames));
+        view.Find("#" + ServersPage.AWSAdvancedSectionId + " button").Click();
+        await view.InvokeAsync(page.AddVirtualHostAsync);
+        var ssl = "#" + ServersPage.VirtualHostSslEnabledId + " input";
+        void LooksDisabled(bool disabled) => view.WaitForAssertion(() => Assert.Equal(disabled,
+            view.Find("#" + ServersPage.HttpEnabledCheckboxAWSId).ClassList.Contains(ServersPage.ApplicationWebServerCheckboxDisabledStyle)));
+
+        // HTTP may be turned off only while a virtual host serves SSL.
+        view.Find(ssl).Change(true);
+        LooksDisabled(false);
+        view.Find(ssl).Change(false);
+        LooksDisabled(true);
+        view.Find(ssl).Change(true);
+        await view.InvokeAsync(page.RemoveSelectedVirtualHostAsync);
+        LooksDisabled(true);
+
+        certificates.SelectCertificateByName(certificate);
+        await certificates.RemoveSelectedCertificateAsync();
+    }
+
+    [Fact]
     public async Task CertificatesPageCreatesInstallsForARequestAndRemoves()
     {
         var page = await OpenAsync<CertificatesPageViewModel>();
+        var menu = Services.GetRequiredService<NavigationMenuViewModel>().Groups.SelectMany(g => g.Items);
+        Assert.Equal("SSL Certificate Management", menu.Single(i => i.NavigationAddress == CertificatesPageViewModel.Address).DisplayName);
         var selfSigned = await AddAsync(page, CertificateType.SelfSigned);
         var request = await AddAsync(page, CertificateType.SigningRequest);
         Assert.Contains(selfSigned, page.CertificateNames);

@@ -21,12 +21,12 @@ public class WebServicesTests : BunitContext
         await page.InitializeAsync();
         Assert.Contains(page.WebServices, s => s.DisplayName == "DataLogger (64-bit)" && s.DisplayStatus == "Paused");
 
-        page.SelectWebServices(page.WebServices.ToList().FindIndex(s => s.WebService.Name == "Calculator"));
+        Assert.PropertyChanged(page, nameof(page.CanPauseSelectedWebService), () => page.SelectWebServices(page.WebServices.ToList().FindIndex(s => s.WebService.Name == "Calculator")));
         var calculator = Assert.Single(page.SelectedWebServices);
         Assert.Equal(WebServiceStatus.Running, calculator.Status);
         Assert.Contains(page.WebMethods, m => m.Mapping == "/Calculator/reset" && m.HttpMethod == "POST" && m.PermissionsString == "CalculatorAdmin");
 
-        await page.OnPauseAsync();
+        await Assert.PropertyChangedAsync(page, nameof(page.CanResumeSelectedWebService), page.OnPauseAsync);
         Assert.Equal(WebServiceStatus.Paused, calculator.Status);
         await page.OnResumeAsync();
         Assert.Equal(WebServiceStatus.Running, calculator.Status);

@@ -6,6 +6,7 @@ using NationalInstruments.WebConfiguration.Model.WebServerConfiguration;
 using NationalInstruments.WebConfiguration.View.Components;
 using NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration;
 using NationalInstruments.WebServerConfiguration;
+using System.Threading.Tasks;
 
 namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
 {
@@ -111,9 +112,9 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             // render.
             if (_httpEnabledCheckbox is object && propertyName == nameof(ViewModel.ApplicationWebServerCanEditHttpEnabled))
             {
-                // The component's own Disabled value is read here, not the view model's. The class
-                // therefore follows whatever state the checkbox was last rendered with.
-                if (_httpEnabledCheckbox.Disabled)
+                // The view model's value is read here, not the component's Disabled value, which
+                // still holds the state the checkbox was last rendered with.
+                if (!ViewModel.ApplicationWebServerCanEditHttpEnabled)
                 {
                     _httpEnabledCheckbox.AddClass(ApplicationWebServerCheckboxDisabledStyle);
                 }
@@ -127,9 +128,9 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
         [Inject]
         private IDeviceInformationService DeviceInformationService { get; set; }
 
-        void OnSslPortChanged(string port)
+        Task OnSslPortChanged(string port)
         {
-            ViewModel.SetSslPortAsync(port);
+            return ViewModel.SetSslPortAsync(port);
         }
 
         /// <summary>

@@ -456,8 +456,11 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
             WebServerConfiguration.RemoveVirtualHost(SelectedVirtualHost.Model);
 
             _virtualHosts.Remove(SelectedVirtualHost);
+            OnPropertyChanged(nameof(VirtualHostNames));
             // Null makes the selection read as Empty again.
             SelectedVirtualHost = null!;
+            // The removed host may have served SSL, on which the edit permissions depend.
+            RefreshEditableProperties();
 
             return SetIsDirtyAsync(Servers.Application);
         }

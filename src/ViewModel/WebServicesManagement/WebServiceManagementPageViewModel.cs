@@ -468,8 +468,10 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement
 
             await ExecuteOperationAsync(() => Task.WhenAll(tasks), true);
             // Raised so the list re-reads each service's updated Status. The collection itself is
-            // unchanged.
+            // unchanged. Pause and Resume depend on those statuses.
             OnPropertyChanged(nameof(WebServices));
+            OnPropertyChanged(nameof(CanPauseSelectedWebService));
+            OnPropertyChanged(nameof(CanResumeSelectedWebService));
         }
 
         private IReadOnlyCollection<string> ClearAndCacheSelectedWebServices()
@@ -493,6 +495,8 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement
             OnPropertyChanged(nameof(SelectedWebServices));
             OnPropertyChanged(nameof(SelectedWebServiceIndexes));
             OnPropertyChanged(nameof(CanManageSelectedWebService));
+            OnPropertyChanged(nameof(CanPauseSelectedWebService));
+            OnPropertyChanged(nameof(CanResumeSelectedWebService));
             OnPropertyChanged(nameof(CanUnpublishSelectedWebService));
             // Recomputed last, because the method list depends on the selection count just
             // updated.
