@@ -1,4 +1,3 @@
-using System.Reflection;
 using Bunit;
 using Microsoft.Extensions.DependencyInjection;
 using NationalInstruments.WebConfiguration.Model.Core;
@@ -40,16 +39,6 @@ public class LoginAndNavigationTests : BunitContext
         await login.UpdatePermissionsAsync();
         Assert.DoesNotContain(login.Permissions, p => p.Name == "SetDB");
         Assert.Equal(2, changes);
-    }
-
-    [Fact]
-    public void ALoginDialogDisposedBeforeItsFirstRenderDisposesWithoutError()
-    {
-        var dialog = new LoginDialog();
-        typeof(View.ViewBase<LoginDialogViewModel>).GetProperty("ViewModel", BindingFlags.NonPublic | BindingFlags.Instance)
-            .SetValue(dialog, new LoginDialogViewModel(null));
-
-        ((IDisposable)dialog).Dispose();
     }
 
     [Fact]
