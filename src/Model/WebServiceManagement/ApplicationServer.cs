@@ -23,6 +23,6 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
         /// <summary>
         /// True only for the exact, case-sensitive name "Application64".
         /// </summary>
-        public bool Is64Bit => Name.Equals("Application64");
+        public bool Is64Bit => Name.Equals(WebServiceManager.AppServer64bitName);
     }
 }

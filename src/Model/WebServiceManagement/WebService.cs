@@ -98,12 +98,12 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
             // other text throws.
             Status = status switch
             {
-                "STARTING" => WebServiceStatus.Running,
-                "STARTED" => WebServiceStatus.Running,
-                "INSTALLED" => WebServiceStatus.Running,
-                "STOPPING" => WebServiceStatus.Paused,
-                "STOPPED" => WebServiceStatus.Paused,
-                "CRASHED" => WebServiceStatus.Crashed,
+                WebServiceResponseConstants.Starting => WebServiceStatus.Running,
+                WebServiceResponseConstants.Started => WebServiceStatus.Running,
+                WebServiceResponseConstants.Installed => WebServiceStatus.Running,
+                WebServiceResponseConstants.Stopping => WebServiceStatus.Paused,
+                WebServiceResponseConstants.Stopped => WebServiceStatus.Paused,
+                WebServiceResponseConstants.Crashed => WebServiceStatus.Crashed,
                 _ => throw new InvalidOperationException(
                     "Invalid web service status returned from server: " + status)
             };
