@@ -158,8 +158,7 @@ namespace NationalInstruments.WebConfiguration.Model.Core
                     {
                         try
                         {
-                            var document = await JsonDocument.ParseAsync(stream);
-                            return document;
+                            return await JsonDocument.ParseAsync(stream);
                         }
                         catch (JsonException)
                         {

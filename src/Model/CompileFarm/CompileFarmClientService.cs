@@ -327,25 +327,19 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
                 return;
             }
 
-            var jobs = await GetLatestModelsAsync(ListJobsEndpoint, r => r.Jobs);
-            Jobs = jobs;
+            Jobs = await GetLatestModelsAsync(ListJobsEndpoint, r => r.Jobs);
 
-            var workers = await GetLatestModelsAsync(ListWorkersEndpoint, r => r.Workers);
-            Workers = workers;
+            Workers = await GetLatestModelsAsync(ListWorkersEndpoint, r => r.Workers);
 
-            var users = await GetLatestModelsAsync(ListUsersEndPoint, r => r.Users);
-            Users = users;
+            Users = await GetLatestModelsAsync(ListUsersEndPoint, r => r.Users);
 
-            var sessions = await GetLatestModelsAsync(ListSessionsEndPoint, r => r.Sessions);
-            Sessions = sessions;
+            Sessions = await GetLatestModelsAsync(ListSessionsEndPoint, r => r.Sessions);
 
             // Only a loopback connection reads the external-access property; a remote page can
             // only be reached from outside, so it reports true without asking.
-            var isExternalConnectionEnabled = IsLocalHost ? await GetAllowExternalConnectionsAsync() : true;
-            AllowExternalConnections = isExternalConnectionEnabled;
+            AllowExternalConnections = IsLocalHost ? await GetAllowExternalConnectionsAsync() : true;
 
-            var maxNumberOfSimultaneousCompiles = await GetMaximumSimultaneousCompilesAsync();
-            MaximumSimultaneousCompiles = maxNumberOfSimultaneousCompiles;
+            MaximumSimultaneousCompiles = await GetMaximumSimultaneousCompilesAsync();
 
             RefreshCompleted?.Invoke(this, EventArgs.Empty);
         }
@@ -415,8 +409,7 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
         {
             try
             {
-                var responseMessage = await PostHttpRequestAsync(url, parameters);
-                return responseMessage;
+                return await PostHttpRequestAsync(url, parameters);
             }
             catch (HttpRequestException)
             {
@@ -440,8 +433,7 @@ namespace NationalInstruments.WebConfiguration.Model.CompileFarm
             {
                 using var reader = XmlReader.Create(responseStream);
                 var serializer = new XmlSerializer(typeof(ResponseArgs));
-                var value = serializer.Deserialize(reader);
-                var responseArgs = (ResponseArgs)value;
+                var responseArgs = (ResponseArgs)serializer.Deserialize(reader);
 
                 // Evaluate the FarmResult to not break for invalid JobId, invalid UserId, and invalid WorkerId since some
                 // of the responses can include one, not all, of them.

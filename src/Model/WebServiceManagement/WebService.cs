@@ -222,9 +222,8 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
             // method.
             string getProcessIdEndpoint = "LVWSSysAdmin/GetServicePID/14/" + Id;
             XDocument xmlWebMethodsResponse = await GetXmlApplicationServerRequestAsync(getProcessIdEndpoint);
-            string parentProcessId = xmlWebMethodsResponse
+            return xmlWebMethodsResponse
                 .XPathSelectElement("/Response/Terminal[Name='PID']/Value")!.Value;
-            return parentProcessId;
         }
 
         private Task<XDocument> GetXmlApplicationServerRequestAsync(string requestPath)

@@ -96,7 +96,7 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
             // Get API key for the web server that hosted this file - used to check access to application web server.
             if (UseWebServiceSecurity)
             {
-                var webServerApiKey = await WSAPIKey.GetKeyAsync(NIAuthenticator.Instance, _httpClient);
+                await WSAPIKey.GetKeyAsync(NIAuthenticator.Instance, _httpClient);
             }
 
             var servers = Enumerable.Empty<string>();
