@@ -56,7 +56,7 @@ namespace NationalInstruments.WebConfiguration.Model.Core
 
         public string OperatingSystemArchitecture { get; private set; }
 
-        public string OperationSystemDescription { get; private set; }
+        public string OperatingSystemDescription { get; private set; }
 
         public bool IsOperatingSystemWindows { get; private set; }
 
@@ -141,7 +141,7 @@ namespace NationalInstruments.WebConfiguration.Model.Core
             SystemState = (string)propertyBag.GetPropertyOrDefault(AttributeTag.SystemBootDetails, string.Empty);
             IPAddress = (string)propertyBag.GetPropertyOrDefault(AttributeTag.TcpAddrIP0, string.Empty);
             OperatingSystemArchitecture = (string)propertyBag.GetPropertyOrDefault(AttributeTag.OperatingSystemArch, string.Empty);
-            OperationSystemDescription = (string)propertyBag.GetPropertyOrDefault(AttributeTag.OperatingSystemDesc, string.Empty);
+            OperatingSystemDescription = (string)propertyBag.GetPropertyOrDefault(AttributeTag.OperatingSystemDesc, string.Empty);
         }
 
         private async Task<JsonDocument> GetSystemDetailsJsonAsync()

@@ -67,7 +67,7 @@ namespace NationalInstruments.WebConfiguration.Model.Core
         /// <summary>
         /// Gets the device operating system description.
         /// </summary>
-        string OperationSystemDescription { get; }
+        string OperatingSystemDescription { get; }
 
         /// <summary>
         /// Gets whether we are running on a Windows machine, otherwise it's probably Linux.

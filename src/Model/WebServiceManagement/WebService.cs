@@ -221,8 +221,8 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
             // Unlike the other endpoints, this path is built inline rather than by a public Create
             // method.
             string getProcessIdEndpoint = "LVWSSysAdmin/GetServicePID/14/" + Id;
-            XDocument xmlWebMethodsResponse = await GetXmlApplicationServerRequestAsync(getProcessIdEndpoint);
-            return xmlWebMethodsResponse
+            XDocument xmlProcessIdResponse = await GetXmlApplicationServerRequestAsync(getProcessIdEndpoint);
+            return xmlProcessIdResponse
                 .XPathSelectElement("/Response/Terminal[Name='PID']/Value")!.Value;
         }
 

@@ -171,11 +171,11 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
             // removed and yielded; the loop stops once every refresh has been handed out.
             while (webServiceTasks.Any())
             {
-                var webServiceRefreshAsync = await Task.WhenAny(webServiceTasks.Keys);
+                var webServiceRefreshTask = await Task.WhenAny(webServiceTasks.Keys);
                 // Remove fails only if this task was already taken, so that pass is skipped; each
                 // service is yielded once, in the order its refresh finishes rather than the order
                 // the server listed it.
-                if (!webServiceTasks.Remove(webServiceRefreshAsync, out var webService))
+                if (!webServiceTasks.Remove(webServiceRefreshTask, out var webService))
                     continue;
                 yield return webService;
             }
@@ -201,12 +201,12 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
 
         private bool ParseIsCommunicatingOverSsl(XDocument responseXml)
         {
-            bool isIpv4ListeningEnabled = responseXml.XPathSelectElement("/WebServerConfig/GlobalDirectives/Ports/Listen[@Enabled='false']") != null;
+            bool isIpv4ListeningDisabled = responseXml.XPathSelectElement("/WebServerConfig/GlobalDirectives/Ports/Listen[@Enabled='false']") != null;
             bool isSslEnabled = responseXml.XPathSelectElement("/WebServerConfig/VirtualHost/SSL[@Enabled='true']") != null;
 
             // A page served over HTTPS always counts as SSL, whatever the configuration says; over
             // HTTP it needs both a disabled Listen port and an SSL-enabled virtual host.
-            return _httpClient.BaseAddress.Scheme == Uri.UriSchemeHttps || (isIpv4ListeningEnabled && isSslEnabled);
+            return _httpClient.BaseAddress.Scheme == Uri.UriSchemeHttps || (isIpv4ListeningDisabled && isSslEnabled);
         }
 
         private async Task<ApplicationServer> GetApplicationServerAsync(string serverName, XDocument applicationServerXml)
@@ -297,15 +297,15 @@ namespace NationalInstruments.WebConfiguration.Model.WebServiceManagement
 
         private async Task<IEnumerable<WebService>> GetServicesAsync(ApplicationServer appServer)
         {
-            using var services = new HttpRequestMessage
+            using var servicesRequest = new HttpRequestMessage
             {
                 RequestUri = new UriBuilder(appServer.Authenticator.Host) { Path = "LVWSSysAdmin/" + ServicesEndpoint }.Uri,
                 Method = HttpMethod.Get,
             };
 
-            appServer.WSAPIKey?.SignRequest(services);
+            appServer.WSAPIKey?.SignRequest(servicesRequest);
 
-            using var response = await _crossOriginHttpClient.SendAsync(services);
+            using var response = await _crossOriginHttpClient.SendAsync(servicesRequest);
             var responseText = await response.Content.ReadAsStringAsync();
             var servicesXml = XDocument.Parse(responseText);
             var servicesList = servicesXml.XPathSelectElements("/UserServices/WSName");
