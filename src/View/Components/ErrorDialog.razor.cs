@@ -1,4 +1,3 @@
-using System;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -37,7 +36,7 @@ namespace NationalInstruments.WebConfiguration.View.Components
             builder.OpenComponent<DialogWindow>(0);
             builder.AddAttribute(1, "WindowId", WindowId);
             builder.AddAttribute(2, "Title", ViewModel.Title);
-            builder.AddAttribute(3, "OnKeyPress", EventCallback.Factory.Create<KeyboardEventArgs>(this, (Action<KeyboardEventArgs>)OnKeyPress));
+            builder.AddAttribute(3, "OnKeyPress", EventCallback.Factory.Create<KeyboardEventArgs>(this, OnKeyPress));
             builder.AddAttribute(4, "DialogContentId", DialogContentId);
             builder.AddAttribute(5, "DialogContent", (RenderFragment)BuildDialogContent);
             // Sequence 12 follows the numbers 6 to 11 used by BuildDialogContent. The footer then
@@ -65,7 +64,7 @@ namespace NationalInstruments.WebConfiguration.View.Components
             footer.AddMarkupContent(13, "\r\n        ");
             footer.OpenComponent<Button>(14);
             footer.AddAttribute(15, "id", CloseId);
-            footer.AddAttribute(16, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Action)Close));
+            footer.AddAttribute(16, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Close));
             footer.AddAttribute(17, "ChildContent", (RenderFragment)(buttonContent =>
             {
                 buttonContent.AddMarkupContent(18, "\r\n            ");

@@ -185,12 +185,12 @@ namespace NationalInstruments.WebConfiguration.View.Components
             builder.AddAttribute(5, "Class", "navigation-tree");
             // Passing the field on each render is what lets a cancelled navigation restore the
             // tree selection.
-            builder.AddAttribute(6, "SelectedIndexes", (object)_selectedIndexes);
-            builder.AddAttribute(7, "SelectionMode", (object)TreeSelectionMode.ZeroAndOne);
+            builder.AddAttribute(6, "SelectedIndexes", _selectedIndexes);
+            builder.AddAttribute(7, "SelectionMode", TreeSelectionMode.ZeroAndOne);
             // Only leaf items can be selected, so selection paths always point to pages, never to
             // group headers.
-            builder.AddAttribute(8, "SelectionTarget", (object)TreeSelectionTarget.Leaf);
-            builder.AddAttribute(9, "ToggleMode", (object)TreeToggleMode.Click);
+            builder.AddAttribute(8, "SelectionTarget", TreeSelectionTarget.Leaf);
+            builder.AddAttribute(9, "ToggleMode", TreeToggleMode.Click);
             builder.AddAttribute(10, "OnReady", new Action<Tree>(OnNavigationMenuReady));
             builder.AddAttribute(11, "ChildContent", (RenderFragment)(treeContent =>
             {

@@ -233,7 +233,7 @@ namespace NationalInstruments.WebConfiguration.View.Components
 
             builder.OpenComponent<MenuItemsGroup>(10);
             builder.AddAttribute(11, "Id", HelpGroupId);
-            builder.AddAttribute(12, "Label", (object)HelpTopicsLabel);
+            builder.AddAttribute(12, "Label", HelpTopicsLabel);
             builder.AddAttribute(13, "ChildContent", (RenderFragment)BuildHelpTopicsContent);
             builder.CloseComponent();
         }

@@ -143,7 +143,7 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             // This is re-evaluated on every render, so OK turns on and off as the view model's
             // CanSubmit changes.
             footer.AddAttribute(30, "Disabled", !ViewModel.CanSubmit);
-            footer.AddAttribute(31, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Action)ViewModel.OnClickYes));
+            footer.AddAttribute(31, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.OnClickYes));
             footer.AddAttribute(32, "ChildContent", (RenderFragment)(label =>
             {
                 label.AddMarkupContent(33, "\r\n            ");
@@ -153,7 +153,7 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             footer.CloseComponent();
             footer.AddMarkupContent(36, "\r\n        ");
             footer.OpenComponent<Button>(37);
-            footer.AddAttribute(38, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Action)Close));
+            footer.AddAttribute(38, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, Close));
             footer.AddAttribute(39, "ChildContent", (RenderFragment)(label =>
             {
                 label.AddMarkupContent(40, "\r\n            ");

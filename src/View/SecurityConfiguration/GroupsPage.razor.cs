@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-using System.Threading.Tasks;
 using Microsoft.AspNetCore.Components;
 using Microsoft.AspNetCore.Components.Rendering;
 using Microsoft.AspNetCore.Components.Web;
@@ -78,7 +75,7 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             // Revert is enabled only while there are unsaved edits. The click goes to
             // RevertWithPromptAsync, which is named as a prompt-first action, not a direct revert.
             builder.AddAttribute(22, "Disabled", !ViewModel.IsDirty);
-            builder.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Func<Task>)ViewModel.RevertWithPromptAsync));
+            builder.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.RevertWithPromptAsync));
             builder.AddAttribute(24, "ChildContent", (RenderFragment)(label =>
             {
                 label.AddMarkupContent(25, "\r\n            ");
@@ -92,7 +89,7 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             // Save follows CanSave, not IsDirty, so the view model can block a save even when
             // there are pending edits.
             builder.AddAttribute(31, "Disabled", !ViewModel.CanSave);
-            builder.AddAttribute(32, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, (Func<Task>)ViewModel.SaveAsync));
+            builder.AddAttribute(32, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.SaveAsync));
             builder.AddAttribute(33, "ChildContent", (RenderFragment)(label =>
             {
                 label.AddMarkupContent(34, "\r\n            ");
@@ -126,10 +123,10 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             // The group list is selection-only: CanEdit is false, so groups cannot be added or
             // removed here.
             builder.OpenComponent<EditableListBox>(50);
-            builder.AddAttribute(51, "Items", (IEnumerable<string>)ViewModel.GroupNames);
+            builder.AddAttribute(51, "Items", ViewModel.GroupNames);
             builder.AddAttribute(52, "SelectedItem", ViewModel.SelectedGroupName);
             // Selecting a group by name replaces the member and permission lists shown below.
-            builder.AddAttribute(53, "SelectedItemChanged", EventCallback.Factory.Create<string>(this, (Action<string>)ViewModel.SelectGroupByName));
+            builder.AddAttribute(53, "SelectedItemChanged", EventCallback.Factory.Create<string>(this, ViewModel.SelectGroupByName));
             builder.AddAttribute(54, "CanEdit", false);
             builder.CloseComponent();
             builder.AddMarkupContent(55, "\r\n    ");
@@ -161,15 +158,15 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             // model allow some actions and not others, for example removing only when an item is
             // selected.
             builder.AddAttribute(72, "CanEdit", ViewModel.CanEditUsers);
-            builder.AddAttribute(73, "Items", (IEnumerable<string>)ViewModel.UserNames);
+            builder.AddAttribute(73, "Items", ViewModel.UserNames);
             builder.AddAttribute(74, "SelectedItem", ViewModel.SelectedUserName);
             // The selection is written straight to the view model, so the Remove action acts on
             // the item last clicked.
-            builder.AddAttribute(75, "SelectedItemChanged", EventCallback.Factory.Create<string>(this, (Action<string>)(name => ViewModel.SelectedUserName = name)));
+            builder.AddAttribute(75, "SelectedItemChanged", EventCallback.Factory.Create<string>(this, name => ViewModel.SelectedUserName = name));
             builder.AddAttribute(76, "CanAdd", ViewModel.CanAddUser);
-            builder.AddAttribute(77, "OnClickAdd", EventCallback.Factory.Create(this, (Func<Task>)ViewModel.AddUserAsync));
+            builder.AddAttribute(77, "OnClickAdd", EventCallback.Factory.Create(this, ViewModel.AddUserAsync));
             builder.AddAttribute(78, "CanRemove", ViewModel.CanRemoveUser);
-            builder.AddAttribute(79, "OnClickRemove", EventCallback.Factory.Create(this, (Func<Task>)ViewModel.RemoveUserAsync));
+            builder.AddAttribute(79, "OnClickRemove", EventCallback.Factory.Create(this, ViewModel.RemoveUserAsync));
             builder.CloseComponent();
             builder.AddMarkupContent(80, "\r\n    ");
             builder.CloseElement();
@@ -181,15 +178,15 @@ namespace NationalInstruments.WebConfiguration.View.SecurityConfiguration
             builder.OpenComponent<EditableListBox>(85);
             builder.AddAttribute(86, "Header", PermissionsHeader);
             builder.AddAttribute(87, "CanEdit", ViewModel.CanEditPermissions);
-            builder.AddAttribute(88, "Items", (IEnumerable<string>)ViewModel.PermissionNames);
+            builder.AddAttribute(88, "Items", ViewModel.PermissionNames);
             builder.AddAttribute(89, "SelectedItem", ViewModel.SelectedPermissionName);
             // This mirrors the member list: the selection is stored in the view model before
             // RemovePermissionAsync reads it.
-            builder.AddAttribute(90, "SelectedItemChanged", EventCallback.Factory.Create<string>(this, (Action<string>)(name => ViewModel.SelectedPermissionName = name)));
+            builder.AddAttribute(90, "SelectedItemChanged", EventCallback.Factory.Create<string>(this, name => ViewModel.SelectedPermissionName = name));
             builder.AddAttribute(91, "CanAdd", ViewModel.CanAddPermission);
-            builder.AddAttribute(92, "OnClickAdd", EventCallback.Factory.Create(this, (Func<Task>)ViewModel.AddPermissionAsync));
+            builder.AddAttribute(92, "OnClickAdd", EventCallback.Factory.Create(this, ViewModel.AddPermissionAsync));
             builder.AddAttribute(93, "CanRemove", ViewModel.CanRemovePermission);
-            builder.AddAttribute(94, "OnClickRemove", EventCallback.Factory.Create(this, (Func<Task>)ViewModel.RemovePermissionAsync));
+            builder.AddAttribute(94, "OnClickRemove", EventCallback.Factory.Create(this, ViewModel.RemovePermissionAsync));
             builder.CloseComponent();
             builder.AddMarkupContent(95, "\r\n    ");
             builder.CloseElement();

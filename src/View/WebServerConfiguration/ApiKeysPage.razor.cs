@@ -228,7 +228,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.AddAttribute(21, "id", RevertButtonId);
             // Revert stays available only while there are unsaved edits.
             builder.AddAttribute(22, "Disabled", !ViewModel.IsDirty);
-            builder.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ViewModel.RevertWithPromptAsync)));
+            builder.AddAttribute(23, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.RevertWithPromptAsync));
             builder.AddAttribute(24, "ChildContent", (RenderFragment)(revertContent =>
             {
                 revertContent.AddMarkupContent(25, "\r\n            ");
@@ -242,7 +242,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.AddAttribute(30, "id", SaveButtonId);
             // Save depends on the view model's CanSave rather than on IsDirty alone.
             builder.AddAttribute(31, "Disabled", !ViewModel.CanSave);
-            builder.AddAttribute(32, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ViewModel.SaveAsync)));
+            builder.AddAttribute(32, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.SaveAsync));
             builder.AddAttribute(33, "ChildContent", (RenderFragment)(saveContent =>
             {
                 saveContent.AddMarkupContent(34, "\r\n            ");
@@ -276,10 +276,10 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.OpenComponent<InputTextBox>(55);
             builder.AddAttribute(56, "InputId", AccessId);
             builder.AddAttribute(57, "Value", ViewModel.AccessId);
-            builder.AddAttribute(58, "ValueChanged", EventCallback.Factory.Create<string>(this, new Func<string, Task>(value => ViewModel.SetAccessIdAsync(value))));
+            builder.AddAttribute(58, "ValueChanged", EventCallback.Factory.Create<string>(this, value => ViewModel.SetAccessIdAsync(value)));
             // OnInput marks the page dirty on each keystroke, before ValueChanged commits the
             // value, so Revert becomes enabled as soon as typing starts.
-            builder.AddAttribute(59, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, new Func<ChangeEventArgs, Task>(args => ViewModel.SetIsDirtyAsync(true))));
+            builder.AddAttribute(59, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, args => ViewModel.SetIsDirtyAsync(true)));
             // Both key boxes share HandlePaste. A pasted key pair fills both halves whichever box
             // receives the paste.
             builder.AddAttribute(60, "ValuePasted", new Func<string, bool>(HandlePaste));
@@ -296,7 +296,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
                 toolTipContent.OpenComponent<Smart.Blazor.Button>(67);
                 toolTipContent.AddAttribute(68, "class", "icon-button api-keys-icon-button");
                 toolTipContent.AddAttribute(69, "id", CopyAccessToClipboardId);
-                toolTipContent.AddAttribute(70, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(CopyAccessId)));
+                toolTipContent.AddAttribute(70, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CopyAccessId));
                 toolTipContent.AddAttribute(71, "ChildContent", (RenderFragment)(iconContent =>
                 {
                     iconContent.AddMarkupContent(72, "\r\n                            <div class=\"ni-icon copy-icon\"></div>\r\n                        ");
@@ -337,8 +337,8 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.OpenComponent<InputTextBox>(93);
             builder.AddAttribute(94, "InputId", SecretId);
             builder.AddAttribute(95, "Value", ViewModel.SecretId);
-            builder.AddAttribute(96, "ValueChanged", EventCallback.Factory.Create<string>(this, new Func<string, Task>(value => ViewModel.SetSecretIdAsync(value))));
-            builder.AddAttribute(97, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, new Func<ChangeEventArgs, Task>(args => ViewModel.SetIsDirtyAsync(true))));
+            builder.AddAttribute(96, "ValueChanged", EventCallback.Factory.Create<string>(this, value => ViewModel.SetSecretIdAsync(value)));
+            builder.AddAttribute(97, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, args => ViewModel.SetIsDirtyAsync(true)));
             builder.AddAttribute(98, "ValuePasted", new Func<string, bool>(HandlePaste));
             builder.AddAttribute(99, "Disabled", !ViewModel.CanEditApiKey);
             builder.CloseComponent();
@@ -351,7 +351,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
                 toolTipContent.OpenComponent<Smart.Blazor.Button>(105);
                 toolTipContent.AddAttribute(106, "class", "icon-button api-keys-icon-button");
                 toolTipContent.AddAttribute(107, "id", CopySecretToClipboardId);
-                toolTipContent.AddAttribute(108, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Action(CopySecretId)));
+                toolTipContent.AddAttribute(108, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, CopySecretId));
                 toolTipContent.AddAttribute(109, "ChildContent", (RenderFragment)(iconContent =>
                 {
                     iconContent.AddMarkupContent(110, "\r\n                            <div class=\"ni-icon copy-icon\"></div>\r\n                        ");
@@ -389,10 +389,10 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.OpenComponent<InputTextBox>(129);
             builder.AddAttribute(130, "InputId", TimestampId);
             builder.AddAttribute(131, "Value", ViewModel.ValidWindowInMinutes);
-            builder.AddAttribute(132, "ValueChanged", EventCallback.Factory.Create<string>(this, new Func<string, Task>(value => ViewModel.SetValidWindowInMinutesAsync(value))));
+            builder.AddAttribute(132, "ValueChanged", EventCallback.Factory.Create<string>(this, value => ViewModel.SetValidWindowInMinutesAsync(value)));
             // The window is passed as a string. Converting it to minutes is left to the view
             // model.
-            builder.AddAttribute(133, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, new Func<ChangeEventArgs, Task>(args => ViewModel.SetIsDirtyAsync(true))));
+            builder.AddAttribute(133, "OnInput", EventCallback.Factory.Create<ChangeEventArgs>(this, args => ViewModel.SetIsDirtyAsync(true)));
             builder.AddAttribute(134, "Disabled", !ViewModel.CanEditApiKey);
             builder.CloseComponent();
             builder.AddMarkupContent(135, "\r\n    ");
@@ -406,7 +406,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.AddMarkupContent(140, "\r\n    ");
             builder.OpenComponent<Smart.Blazor.Button>(141);
             builder.AddAttribute(142, "id", GenerateKeyButtonId);
-            builder.AddAttribute(143, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ViewModel.GenerateKeysAsync)));
+            builder.AddAttribute(143, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.GenerateKeysAsync));
             builder.AddAttribute(144, "Disabled", !ViewModel.CanEditApiKey);
             builder.AddAttribute(145, "ChildContent", (RenderFragment)(generateContent =>
             {
@@ -418,7 +418,7 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.AddMarkupContent(149, "\r\n    ");
             builder.OpenComponent<Smart.Blazor.Button>(150);
             builder.AddAttribute(151, "id", ResetButtonId);
-            builder.AddAttribute(152, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, new Func<Task>(ViewModel.ResetToDefaultAsync)));
+            builder.AddAttribute(152, "OnClick", EventCallback.Factory.Create<MouseEventArgs>(this, ViewModel.ResetToDefaultAsync));
             // Reset has its own enable rule, separate from CanEditApiKey.
             builder.AddAttribute(153, "Disabled", !ViewModel.CanResetToDefault);
             builder.AddAttribute(154, "ChildContent", (RenderFragment)(resetContent =>

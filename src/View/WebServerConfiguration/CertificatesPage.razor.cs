@@ -123,11 +123,11 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.AddAttribute(26, "SelectedItemChanged", EventCallback.Factory.Create(this, new Action<string>(ViewModel.SelectCertificateByName)));
             builder.AddAttribute(27, "CanRemove", ViewModel.CanRemoveSelectedCertificate);
             builder.AddAttribute(28, "CanAdd", ViewModel.CanAddCertificates);
-            builder.AddAttribute(29, "OnClickRemove", EventCallback.Factory.Create(this, new Func<Task>(ViewModel.RemoveSelectedCertificateAsync)));
+            builder.AddAttribute(29, "OnClickRemove", EventCallback.Factory.Create(this, ViewModel.RemoveSelectedCertificateAsync));
             // Both lists share one add method on the view model; the certificate type argument is
             // the only thing that decides whether a self-signed certificate or a signing request
             // is created.
-            builder.AddAttribute(30, "OnClickAdd", EventCallback.Factory.Create(this, new Func<Task>(() => ViewModel.AddNewCertificateAsync(CertificateType.SelfSigned))));
+            builder.AddAttribute(30, "OnClickAdd", EventCallback.Factory.Create(this, () => ViewModel.AddNewCertificateAsync(CertificateType.SelfSigned)));
             builder.CloseComponent();
             // SelectedCertificate is dereferenced unconditionally, so the view model must supply a
             // non-null object even when the list is empty or nothing is selected.
@@ -172,8 +172,8 @@ namespace NationalInstruments.WebConfiguration.View.WebServerConfiguration
             builder.AddAttribute(46, "SelectedItemChanged", EventCallback.Factory.Create(this, new Action<string>(ViewModel.SelectCertificateRequestByName)));
             builder.AddAttribute(47, "CanRemove", ViewModel.CanRemoveSelectedCertificateRequest);
             builder.AddAttribute(48, "CanAdd", ViewModel.CanAddCertificateRequests);
-            builder.AddAttribute(49, "OnClickRemove", EventCallback.Factory.Create(this, new Func<Task>(ViewModel.RemoveSelectedCertificateRequestAsync)));
-            builder.AddAttribute(50, "OnClickAdd", EventCallback.Factory.Create(this, new Func<Task>(() => ViewModel.AddNewCertificateAsync(CertificateType.SigningRequest))));
+            builder.AddAttribute(49, "OnClickRemove", EventCallback.Factory.Create(this, ViewModel.RemoveSelectedCertificateRequestAsync));
+            builder.AddAttribute(50, "OnClickAdd", EventCallback.Factory.Create(this, () => ViewModel.AddNewCertificateAsync(CertificateType.SigningRequest)));
             // The upload button sits in the header of the request list, so a signed certificate
             // file is installed from beside the open requests. Only ".cer" and ".crt" files are
             // offered.
