@@ -115,20 +115,20 @@ namespace NationalInstruments.WebConfiguration.View.Components
         {
             // Only the in-process runtime, as in WebAssembly, supports the synchronous InvokeVoid;
             // on any other runtime focus tracking is skipped and pastes are not routed here.
-            if (JSRuntime is IJSInProcessRuntime jSInProcessRuntime)
+            if (JSRuntime is IJSInProcessRuntime inProcessRuntime)
             {
                 // Registers this instance and its input id with the script so a paste in that
                 // input calls back into OnInputTextBoxPaste.
-                jSInProcessRuntime.InvokeVoid("PasteHandler.setFocusedControlInstance", ObjectReference, InputId);
+                inProcessRuntime.InvokeVoid("PasteHandler.setFocusedControlInstance", ObjectReference, InputId);
             }
         }
 
         private void OnFocusLost()
         {
-            if (JSRuntime is IJSInProcessRuntime jSInProcessRuntime)
+            if (JSRuntime is IJSInProcessRuntime inProcessRuntime)
             {
                 // Clears the registration so a paste elsewhere is not routed to this box.
-                jSInProcessRuntime.InvokeVoid("PasteHandler.clearFocusedControlInstance");
+                inProcessRuntime.InvokeVoid("PasteHandler.clearFocusedControlInstance");
             }
         }
 
@@ -137,48 +137,48 @@ namespace NationalInstruments.WebConfiguration.View.Components
         private string ErrorClass => ShowError ? ErrorContainerClass : string.Empty;
 
         ///<inheritdoc/>
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
-            __builder.OpenElement(0, "div");
-            __builder.AddAttribute(1, "class", "inputtextbox-container " + EnableDisableClass + " " + ErrorClass);
-            __builder.AddMarkupContent(2, "\r\n");
+            builder.OpenElement(0, "div");
+            builder.AddAttribute(1, "class", "inputtextbox-container " + EnableDisableClass + " " + ErrorClass);
+            builder.AddMarkupContent(2, "\r\n");
 
             // Gracefully handle pasted text event when ValuePasted is not provided
             if (ValuePasted == null)
             {
-                __builder.AddContent(3, "        ");
-                __builder.OpenElement(4, "input");
-                __builder.AddAttribute(5, "readonly", Disabled);
-                __builder.AddAttribute(6, "id", InputId);
-                __builder.AddAttribute(7, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
-                __builder.AddAttribute(8, "value", BindConverter.FormatValue(Value));
-                __builder.AddAttribute(9, "onchange", EventCallback.Factory.CreateBinder(this, __value => Value = __value, Value));
-                __builder.SetUpdatesAttributeName("value");
-                __builder.CloseElement();
-                __builder.AddMarkupContent(10, "\r\n");
+                builder.AddContent(3, "        ");
+                builder.OpenElement(4, "input");
+                builder.AddAttribute(5, "readonly", Disabled);
+                builder.AddAttribute(6, "id", InputId);
+                builder.AddAttribute(7, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
+                builder.AddAttribute(8, "value", BindConverter.FormatValue(Value));
+                builder.AddAttribute(9, "onchange", EventCallback.Factory.CreateBinder(this, value => Value = value, Value));
+                builder.SetUpdatesAttributeName("value");
+                builder.CloseElement();
+                builder.AddMarkupContent(10, "\r\n");
             }
             else
             {
-                __builder.AddContent(11, "        ");
-                __builder.OpenElement(12, "input");
-                __builder.AddAttribute(13, "readonly", Disabled);
-                __builder.AddAttribute(14, "id", InputId);
-                __builder.AddAttribute(15, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
-                __builder.AddAttribute(16, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus()));
-                __builder.AddAttribute(17, "onfocusout", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocusLost()));
+                builder.AddContent(11, "        ");
+                builder.OpenElement(12, "input");
+                builder.AddAttribute(13, "readonly", Disabled);
+                builder.AddAttribute(14, "id", InputId);
+                builder.AddAttribute(15, "oninput", EventCallback.Factory.Create<ChangeEventArgs>(this, OnInput));
+                builder.AddAttribute(16, "onfocus", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocus()));
+                builder.AddAttribute(17, "onfocusout", EventCallback.Factory.Create<FocusEventArgs>(this, e => OnFocusLost()));
                 // This is a plain script string, not a callback; the name passed must match the
                 // JSInvokable name on OnInputTextBoxPaste.
-                __builder.AddAttribute(18, "onpaste", "PasteHandler.routePasteEventToHandler(event, 'OnInputTextBoxPaste')");
-                __builder.AddAttribute(19, "value", BindConverter.FormatValue(Value));
+                builder.AddAttribute(18, "onpaste", "PasteHandler.routePasteEventToHandler(event, 'OnInputTextBoxPaste')");
+                builder.AddAttribute(19, "value", BindConverter.FormatValue(Value));
                 // The binder writes through the Value setter, so a user edit also raises
                 // ValueChanged.
-                __builder.AddAttribute(20, "onchange", EventCallback.Factory.CreateBinder(this, __value => Value = __value, Value));
-                __builder.SetUpdatesAttributeName("value");
-                __builder.CloseElement();
-                __builder.AddMarkupContent(21, "\r\n");
+                builder.AddAttribute(20, "onchange", EventCallback.Factory.CreateBinder(this, value => Value = value, Value));
+                builder.SetUpdatesAttributeName("value");
+                builder.CloseElement();
+                builder.AddMarkupContent(21, "\r\n");
             }
 
-            __builder.CloseElement();
+            builder.CloseElement();
         }
     }
 }

@@ -11,7 +11,7 @@ namespace NationalInstruments.WebConfiguration.View
     public class DialogBase : ViewBase
     {
         /// <inheritdoc />
-        protected override void BuildRenderTree(RenderTreeBuilder __builder)
+        protected override void BuildRenderTree(RenderTreeBuilder builder)
         {
         }
     }
