@@ -1,4 +1,4 @@
-using STM = System.Threading.Tasks;
+using System.Threading.Tasks;
 
 namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
 {
@@ -31,7 +31,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
         /// <summary>
         /// The task completes with the user's yes/no choice.
         /// </summary>
-        public virtual STM.Task<MessageBoxResult> ShowWithOptionsAsync(string hostname) =>
+        public virtual Task<MessageBoxResult> ShowWithOptionsAsync(string hostname) =>
             _messageBox.ShowAsync(
                 LocalizeTitle(hostname),
                 Message,
