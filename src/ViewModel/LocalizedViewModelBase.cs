@@ -37,8 +37,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel
                 return string.Empty;
             }
             // The LocalizedString converts implicitly to its value string.
-            var v = Localizer[resourceName];
-            return v;
+            return Localizer[resourceName];
         }
 
         /// <summary>
@@ -54,8 +53,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel
                 return string.Empty;
             }
             // Arguments are formatted into the resource string by the localizer.
-            var result = Localizer[resourceName, arguments];
-            return result;
+            return Localizer[resourceName, arguments];
         }
     }
 }

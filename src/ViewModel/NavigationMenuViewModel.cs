@@ -140,8 +140,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel
                 return null;
             }
 
-            var newItem = new NavigationItemViewModel(pageViewModel);
-            return newItem;
+            return new NavigationItemViewModel(pageViewModel);
         }
     }
 }

@@ -67,13 +67,11 @@ namespace NationalInstruments.WebConfiguration.ViewModel.CompileFarm
                 .Select(i => DisplayItems[i])
                 .ToHashSet();
 
-            var selectedIndexes = updatedDisplayItems
+            return updatedDisplayItems
                 .Select((item, index) => (item, index))
                 .Where(i => oldSelectedItems.Remove(i.item))
                 .Select(i => i.index)
                 .ToList();
-
-            return selectedIndexes;
         }
     }
 }

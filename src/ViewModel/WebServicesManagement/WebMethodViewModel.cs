@@ -1,7 +1,6 @@
 using Microsoft.Extensions.Localization;
 using NationalInstruments.WebConfiguration.Model.WebServiceManagement;
 using NationalInstruments.WebConfiguration.Resources;
-using System.Collections.Generic;
 
 namespace NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement
 {
@@ -25,7 +24,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement
             HttpMethod = webMethod.HttpMethod;
             // Uses the localized list separator, for example permissions A and B become "A, B" if
             // the separator is ", ". An empty permission list gives an empty string.
-            PermissionsString = string.Join(Localize("ListSeparator"), (IEnumerable<string>)webMethod.Permissions);
+            PermissionsString = string.Join(Localize("ListSeparator"), webMethod.Permissions);
         }
 
         /// <summary>

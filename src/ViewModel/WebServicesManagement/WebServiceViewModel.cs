@@ -39,7 +39,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServicesManagement
             // An empty array instead of null lets callers enumerate WebMethods without a null
             // check, both for a null service and a null method list.
             WebMethods = WebService?.WebMethods == null
-                ? (IReadOnlyList<WebMethodViewModel>)System.Array.Empty<WebMethodViewModel>()
+                ? System.Array.Empty<WebMethodViewModel>()
                 : WebService.WebMethods.Select(m => new WebMethodViewModel(m, Localizer)).ToList();
         }
 
