@@ -88,9 +88,9 @@ namespace NationalInstruments.WebConfiguration.ViewModel
         /// <summary>
         /// Utility method for creating identifiers by adding a descriptive suffix.
         /// </summary>
-        public static string CreateIdentifierFromAddress(string identifier)
+        public static string CreateIdentifierFromAddress(string address)
         {
-            return identifier + IdentifierSuffix;
+            return address + IdentifierSuffix;
         }
 
         private void PageViewModelChange(object sender, PropertyChangedEventArgs e)

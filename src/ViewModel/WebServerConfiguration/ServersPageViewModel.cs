@@ -784,8 +784,8 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
             return false;
         }
 
-        private Task ShowApplicationWebServerRestartProgressAsync(Task toggleTask)
-            => ShowProgressAsync(toggleTask, "ApplicationWebServerDialog_Title", "ApplicationWebServerRestartDialog_Progress");
+        private Task ShowApplicationWebServerRestartProgressAsync(Task saveTask)
+            => ShowProgressAsync(saveTask, "ApplicationWebServerDialog_Title", "ApplicationWebServerRestartDialog_Progress");
 
         private Task ShowRestartProgressAsync(Task restartTask)
             => ShowProgressAsync(restartTask, "RestartDialog_Title", "RestartDialog_Progress");
