@@ -252,7 +252,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.WebServerConfiguration
         private bool IsValidSHA256Base64Hash(string id)
         {
             // Base64 encoded SHA256 hash is 44 characters
-            if (id?.Length != 44)
+            if (id?.Length != WSAPIKey.SHA256Base64HashLength)
                 return false;
 
             try
