@@ -10,9 +10,6 @@ namespace NationalInstruments.WebConfiguration.ViewModel.CompileFarm
     public class WorkersPageViewModel : CompileFarmPageViewModel<Worker>
     {
         public const string Address = "workers";
-        /// <summary>
-        /// Also used as the zero count for each state's initial filter and for unknown states.
-        /// </summary>
         public const int NoSimultaneousCompiles = 0;
 
         public static readonly IReadOnlyList<WorkerState> AllWorkerStates = new[]
@@ -55,7 +52,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.CompileFarm
         public int GetWorkerStateCount(WorkerState state)
         {
             // States outside AllWorkerStates report zero.
-            if (!_filters.TryGetValue(state, out var stateInfo)) return NoSimultaneousCompiles;
+            if (!_filters.TryGetValue(state, out var stateInfo)) return 0;
 
             return stateInfo.Count;
         }
@@ -130,7 +127,7 @@ namespace NationalInstruments.WebConfiguration.ViewModel.CompileFarm
         {
             // Only Working, Offline and ServiceRequired are shown at first; every count starts at
             // zero and is filled by UpdateStateCounts.
-            return (state == WorkerState.Working || state == WorkerState.Offline || state == WorkerState.ServiceRequired, NoSimultaneousCompiles);
+            return (state == WorkerState.Working || state == WorkerState.Offline || state == WorkerState.ServiceRequired, 0);
         }
 
         private string GetIpAddress(string? sessionId)
